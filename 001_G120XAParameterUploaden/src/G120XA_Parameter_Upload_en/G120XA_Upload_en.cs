@@ -287,6 +287,7 @@ namespace G120XA_Parameter_Upload_en
                 // Quit, release and collect so no hidden Excel process stays alive after the
                 // upload.
                 execl_book_app.Quit();
+                if (System.Runtime.InteropServices.Marshal.IsComObject(execl_book_app))
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(execl_book_app);
                 var generation = 0;
                 generation = System.GC.GetGeneration(execl_book_app);
@@ -447,6 +448,7 @@ namespace G120XA_Parameter_Upload_en
                 }
             }
             execl_book_app.Quit();
+            if (System.Runtime.InteropServices.Marshal.IsComObject(execl_book_app))
             System.Runtime.InteropServices.Marshal.ReleaseComObject(execl_book_app);
             var generation = 0;
             generation = System.GC.GetGeneration(execl_book_app);

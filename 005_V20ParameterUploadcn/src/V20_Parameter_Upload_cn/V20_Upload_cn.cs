@@ -327,6 +327,7 @@ namespace V20_Parameter_Upload_cn
                 }
             }
             app.Quit();
+            if (Marshal.IsComObject(app))
             Marshal.ReleaseComObject(app);
             int gen = 0;
             gen = GC.GetGeneration(app);
@@ -528,6 +529,7 @@ namespace V20_Parameter_Upload_cn
                 }
             }
             app.Quit();
+            if (Marshal.IsComObject(app))
             Marshal.ReleaseComObject(app);
             int gen = 0;
             gen = GC.GetGeneration(app);

@@ -11,6 +11,7 @@ using System.Data.OleDb;
 using System.Threading;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Linq;
+using V20_Parameter_Upload_cn;
 
 namespace V20_Parameter_Upload_en
 {
@@ -390,6 +391,7 @@ namespace V20_Parameter_Upload_en
             // Quit and ReleaseComObject are both needed so no Excel process stays behind after the
             // method returns.
             app.Quit();//退出Excel,否则会有两个Excel程序残留在系统里,要手动用任务管理化强制关闭
+            if (System.Runtime.InteropServices.Marshal.IsComObject(app))
             System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
 
 
@@ -643,6 +645,7 @@ namespace V20_Parameter_Upload_en
                 }
             }
             app.Quit();//退出Excel,否则会有两个Excel程序残留在系统里,要手动用任务管理化强制关闭
+            if (System.Runtime.InteropServices.Marshal.IsComObject(app))
             System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
 
             //清空，调用清理内存,不清空会报错

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+// Test helpers: a user who answers message boxes, the UI loop, a working folder, the drive stand-in.
+static class Support
+{
+    public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Support).Assembly.Location), "..", "..", ".."));
+
+    /// <summary>A working folder whose parent holds the shipped workbooks, as the program is run; returns its C:\Siemens Drive.</summary>
+    public static string WorkFolder()
+    {
+        string parent = Path.Combine(Path.GetTempPath(), "ie-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        Directory.CreateDirectory(Path.Combine(parent, "run", "C:"));
+        foreach (string f in Directory.GetFiles(Path.Combine(Root, "003_InverterEdge", "data")))
+            File.Copy(f, Path.Combine(parent, Path.GetFileName(f)));
+        Environment.CurrentDirectory = Path.Combine(parent, "run");
+        return Path.Combine(parent, "run", "C:", "Siemens Drive");
+    }
+
+    /// <summary>Runs the UI loop of this thread until the condition holds.</summary>
+    public static void Pump(Func<bool> until, int seconds = 60)
+    {
+        var end = DateTime.Now.AddSeconds(seconds);
+        while (!until())
+        {
+            if (DateTime.Now > end) throw new TimeoutException();
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+    }
+}
+
+/// <summary>Answers every message box as a user would: the answer is chosen from its text; every text is kept.</summary>
+sealed class User : IDisposable
+{
+    public readonly List<string> Seen = new List<string>();
+    readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+    static readonly FieldInfo text = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic).GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+
+    public User(Func<string, DialogResult> answer = null)
+    {
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                string t = (string)text.GetValue(box);
+                lock (Seen) Seen.Add(t);
+                box.DialogResult = answer == null ? DialogResult.OK : answer(t);
+                box.Close();
+            }
+        };
+        timer.Start();
+    }
+
+    public bool Saw(string part) { lock (Seen) return Seen.Any(t => t.Contains(part)); }
+
+    public void Dispose() { timer.Dispose(); }
+}
