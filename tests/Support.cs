@@ -62,3 +62,45 @@ sealed class User : IDisposable
 
     public void Dispose() { timer.Dispose(); }
 }
+
+/// <summary>The drive stand-in (stubs/DriveSim) on a socat pty pair and on TCP at 127.0.0.1 (S7_PORT).</summary>
+sealed class Drive : IDisposable
+{
+    static int count;
+    public readonly string Port = "/dev/ttyUSB" + (20 + count++);
+    readonly string dump = Path.GetTempFileName();
+    readonly Process socat, sim;
+
+    /// <summary>extra: lines of the params.txt format that add to or override the shipped table.</summary>
+    public Drive(string extra = "", bool serial = true)
+    {
+        string dir = Path.GetDirectoryName(dump), far = dump + ".pty", table = dump + ".params";
+        File.WriteAllText(table, File.ReadAllText(Path.Combine(Support.Root, "stubs", "DriveSim", "params.txt")) + "\n" + extra + "\n");
+        string tcp = (10200 + count).ToString();
+        Environment.SetEnvironmentVariable("S7_PORT", tcp);
+        string args = "--params " + table + " --dump " + dump + " --idtime 300 --tcp 127.0.0.1:" + tcp;
+        if (serial)
+        {
+            socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false });
+            Support.Pump(() => File.Exists(Port) && File.Exists(far), 10);
+            args += " --serial " + far;
+        }
+        sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Support.Root, "stubs", "DriveSim", "bin", "Debug", "DriveSim.exe") + " " + args)
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
+        while (sim.StandardOutput.ReadLine() != "ready") { }
+    }
+
+    /// <summary>The value the drive holds, e.g. Get("p1082"), Get("p840", 1) or Get("p2051", 0, 1) for index 1.</summary>
+    public string Get(string name, int driveObject = 0, int index = 0)
+    {
+        string key = driveObject + ":" + name + "[" + index + "] ";
+        foreach (string line in File.ReadAllLines(dump))
+            if (line.StartsWith(key)) return line.Substring(key.Length);
+        return null;
+    }
+
+    public void Dispose()
+    {
+        foreach (var p in new[] { sim, socat }) if (p != null && !p.HasExited) p.Kill();
+    }
+}

@@ -29,7 +29,7 @@ namespace InverterEdge
 {
     class G130_Commissioning
     {
-        private static Project MyProject = null;
+        internal static Project MyProject = null;
         private static ProjectComposition projects = null;
         private static TiaPortal MyTiaPortal;
         private static TiaPortalProcess _tiaProcess;
@@ -40,7 +40,7 @@ namespace InverterEdge
 
         private static Device[] deviceDrive = new Device[500];
         private static string[,] deviceInfo = new string[20, 20];
-        private static string[] strIPAddress = new string[200];
+        internal static string[] strIPAddress = new string[200];
         private static string[] strDeviceName = new string[200];
 
         private static string rootPath = "C:\\Siemens Drive";

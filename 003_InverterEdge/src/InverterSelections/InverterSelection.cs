@@ -1,9 +1,9 @@
-using OneButtonCommissioning;
 using System;
 using System.Windows.Forms;
 
 namespace InverterSelections
 {
+    using OneButtonCommissioning;
     public partial class InverterSelection : Form
     {
         InverterEdge MainForm = new InverterEdge();

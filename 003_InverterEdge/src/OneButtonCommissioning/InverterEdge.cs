@@ -29,14 +29,11 @@ using Application = System.Windows.Forms.Application;
 using G120XAPN_Commission;
 using NPOI.SS.UserModel;
 
-using G120XA_macro;
 using Drive_S210;
 
 using System.Threading;
 using System.Reflection;
-using Parameter_modify_MAX;
 using SPSelect;
-using SPWrite;
 using parameter_modify;
 using InverterSelections;
 
