@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 [ -f stubs/preload/preload.so ] || gcc -shared -fPIC -o stubs/preload/preload.so stubs/preload/preload.c -ldl
-[ -f 003_InverterEdge/bin/Debug/InverterEdge.exe ] || dotnet build InverterEdge.slnx -nologo -v q
+[ -f 003_InverterEdge/bin/Debug/InverterEdge.exe ] && [ -f stubs/DriveSim/bin/Debug/DriveSim.exe ] || dotnet build InverterEdge.slnx -nologo -v q
 run=003_InverterEdge/data/run
 mkdir -p "$run/C:"
 socat pty,raw,echo=0,link=/dev/ttyUSB9 pty,raw,echo=0,link=/tmp/inverteredge-drive &

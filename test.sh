@@ -5,4 +5,4 @@ cd "$(dirname "$0")"
 gcc -shared -fPIC -o stubs/preload/preload.so stubs/preload/preload.c -ldl
 dotnet build InverterEdge.slnx -nologo -v q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-xvfb-run -a env LD_PRELOAD="$PWD/stubs/preload/preload.so" mono "$runner" tests/bin/Debug/Tests.dll -parallel none "$@"
+xvfb-run -a env LD_PRELOAD="$PWD/stubs/preload/preload.so" mono "$runner" tests/bin/Debug/Tests.dll -parallel none -noshadow "$@"

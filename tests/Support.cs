@@ -23,6 +23,14 @@ static class Support
         return Path.Combine(parent, "run", "C:", "Siemens Drive");
     }
 
+    /// <summary>Calls one of the window's handlers, as a click does, and waits until the run it starts has ended.</summary>
+    public static void Click(Form window, string handler, int seconds = 120)
+    {
+        window.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { window, EventArgs.Empty });
+        var worker = (System.ComponentModel.BackgroundWorker)window.GetType().GetField("backgroundWorker_Openness", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        Pump(() => !worker.IsBusy, seconds);
+    }
+
     /// <summary>Runs the UI loop of this thread until the condition holds.</summary>
     public static void Pump(Func<bool> until, int seconds = 60)
     {
@@ -67,7 +75,7 @@ sealed class User : IDisposable
 sealed class Drive : IDisposable
 {
     static int count;
-    public readonly string Port = "/dev/ttyUSB" + (20 + count++);
+    public readonly string Port = "/dev/ttyUSB" + (Process.GetCurrentProcess().Id % 1000 * 10 + count++ % 10);
     readonly string dump = Path.GetTempFileName();
     readonly Process socat, sim;
 
@@ -76,7 +84,7 @@ sealed class Drive : IDisposable
     {
         string dir = Path.GetDirectoryName(dump), far = dump + ".pty", table = dump + ".params";
         File.WriteAllText(table, File.ReadAllText(Path.Combine(Support.Root, "stubs", "DriveSim", "params.txt")) + "\n" + extra + "\n");
-        string tcp = (10200 + count).ToString();
+        string tcp = (20000 + Process.GetCurrentProcess().Id % 4000 * 10 + count).ToString();
         Environment.SetEnvironmentVariable("S7_PORT", tcp);
         string args = "--params " + table + " --dump " + dump + " --idtime 300 --tcp 127.0.0.1:" + tcp;
         if (serial)
@@ -87,7 +95,9 @@ sealed class Drive : IDisposable
         }
         sim = Process.Start(new ProcessStartInfo("mono", Path.Combine(Support.Root, "stubs", "DriveSim", "bin", "Debug", "DriveSim.exe") + " " + args)
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
-        while (sim.StandardOutput.ReadLine() != "ready") { }
+        string line;
+        while ((line = sim.StandardOutput.ReadLine()) != "ready")
+            if (line == null) throw new InvalidOperationException("the drive stand-in did not start");
     }
 
     /// <summary>The value the drive holds, e.g. Get("p1082"), Get("p840", 1) or Get("p2051", 0, 1) for index 1.</summary>

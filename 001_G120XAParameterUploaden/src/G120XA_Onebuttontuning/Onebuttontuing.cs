@@ -54,6 +54,7 @@ namespace G120XA_Onebuttontuning
                 MessageBox.Show("Failed to open serial port!");
             }
 
+            if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
             sp1.ReceivedBytesThreshold = 12;
             string[] parametername = new string[500];
             string[] parametervaluehex = new string[500];
@@ -172,9 +173,9 @@ namespace G120XA_Onebuttontuning
                     {
                         //for M1311
                         int numr010 = Convert.ToInt32(parametervalueint[0], 10);    // 12=0x0c
-                        string numr012 = Convert.ToString(numr010, 16).PadLeft(4, '0');
+                        string numr012 = Convert.ToString(numr010, 16).PadLeft(4, '0').ToUpper();
                         // Frame layout: 7 fixed bytes, four hex digits from row 0, then the fixed
-                        // tail. Convert.ToString gives lower-case hex, e.g. 300 becomes "012c".
+                        // tail. Upper-case hex, as the echo that Compare checks, e.g. 300 becomes "012C".
                         // Values above 0xFFFF or below 0 give more than four digits and shift the
                         // rest of the frame.
                         string DATA1 = "021202212C0000" + numr012 + "000004000000000000000";
@@ -1047,7 +1048,7 @@ namespace G120XA_Onebuttontuning
                                                                         return;
                                                                     }
 
-                                                                    string Data610 = "021202341F0000082AFC080400000000000000";  //n_adapt_bal_cpl_CHANGEof_q
+                                                                    string Data610 = "02120234200000082AFC090400000000000000";  //n_adapt_bal_cpl_CHANGEof_q
                                                                     result[59] = string.Join(" ", Regex.Matches(Data610, "..").Cast<Match>().ToList());
                                                                     sp1.Write(spWrite(result[59]), 0, 20);
                                                                     bool compare0010 = Compare(result, sendback, 59);
@@ -1069,7 +1070,7 @@ namespace G120XA_Onebuttontuning
                                                                         return;
                                                                     }
 
-                                                                    string Data610622 = "02120230338000003FFC010400000000000000";  //T_max_factor
+                                                                    string Data610622 = "02120230338001003FFC010400000000000000";  //T_max_factor
                                                                     result[61] = string.Join(" ", Regex.Matches(Data610622, "..").Cast<Match>().ToList());
                                                                     sp1.Write(spWrite(result[61]), 0, 20);
                                                                     bool compare1062 = Compare(result, sendback, 61);
@@ -2130,6 +2131,7 @@ namespace G120XA_Onebuttontuning
         /// </summary>
         public string spRead(byte[] receive)
         {
+            if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
             sp1.ReceivedBytesThreshold = 20;
             sp1.ReadTimeout = 3000; //不然会产生非法访问异常。
 

@@ -513,6 +513,7 @@ namespace G120XA_Parameter_Upload_en
             // Only bytes that arrive within this wait are read. Later bytes stay buffered and come
             // back with the next call.
             Thread.Sleep(50);//延时50ms，可根据底层单片机使用不同波特率的情况
+            if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
             sp1.ReceivedBytesThreshold = sp1.BytesToRead;
             sp1.ReadTimeout = 3000;
             string result="";

@@ -191,7 +191,6 @@ namespace InverterEdge
                 CreateMainTelegram(g130_0.MyDrive, g130_0.standardTelegram, intSendTelegram, intReceiveTelegram, g130_0.deviceType, g130_0.driveobjectNo);
 
                 // When the sheet asks for 999, the control unit gets 999 applied a second time.
-                // The motor module path below uses the opposite condition.
                 if (g130_0.standardTelegram == 999)
                 {
                     CreateMainTelegram(g130_0.MyDrive, 999, intSendTelegram, intReceiveTelegram, g130_0.deviceType, g130_0.driveobjectNo);                // 插入西门子报文减少报错
@@ -272,7 +271,7 @@ namespace InverterEdge
                     intDriveObjectCounter = g130_0.MyDrive.Items[g130_0.driveobjectNo].Items.Count;     //CU为一，编码器模块会增加一个
                     CreateMainTelegram(g130_0.MyDrive, g130_0.standardTelegram, intSendTelegram, intReceiveTelegram, g130_0.deviceType, g130_0.driveobjectNo);           // 插入用户报文
 
-                    if (g130_0.standardTelegram != 999)
+                    if (g130_0.standardTelegram == 999)
                     {
                         CreateMainTelegram(g130_0.MyDrive, 999, intSendTelegram, intReceiveTelegram, g130_0.deviceType, g130_0.driveobjectNo);                // 插入西门子报文减少报错
                     }
@@ -293,7 +292,7 @@ namespace InverterEdge
 
                         }
                     }
-                    else if (CUnPMdataTable.Rows[18][3].ToString() != null) //非西门子标准电机
+                    else if (CUnPMdataTable.Rows[18][3].ToString() != "") //非西门子标准电机
                     {
                         // Codes other than 1, 2, 5 and 8 give null from UserDefinedMotorMLFB.
                         g130_0.motorMLFB = UserDefinedMotorMLFB(CUnPMdataTable.Rows[18][3].ToString());        //工程组态用的自建电机订货号
@@ -599,11 +598,11 @@ namespace InverterEdge
                             CreateIPAddressArray(g130_0.deviceNumber, g130_0.IPAddress);
                             // The copies are appended after the deviceMaxid devices that already
                             // exist, so Devices[i + deviceMaxid] is copy i. Copy i gets
-                            // strIPAddress[i] and joins the source device's subnet object.
+                            // strIPAddress[i + 1] and joins the source device's subnet object.
                             for (int i = 0; i < g130_0.deviceNumber - 1; i++)
                             {
                                 deviceDrive[i] = MyProject.Devices[i + deviceMaxid];
-                                SetDriveDeviceNetworkAtrribute(deviceDrive[i], strIPAddress[i], subnet);
+                                SetDriveDeviceNetworkAtrribute(deviceDrive[i], strIPAddress[i + 1], subnet);
                             }
                             // deviceMaxid moves past the copies just made, so copies of a later
                             // device are looked up after them.
@@ -618,7 +617,7 @@ namespace InverterEdge
                                 if (MessageBox_ret == DialogResult.OK)
                                 {
 
-                                    Download_OK = DownloadDriveDevice(deviceDrive[i], strIPAddress[i], g130_0.subNet);
+                                    Download_OK = DownloadDriveDevice(deviceDrive[i], strIPAddress[i + 1], g130_0.subNet);
                                     if (Download_OK == false)
                                     {
                                         MessageBox.Show("IP地址为" + g130_0.IPAddress + "的变频器参数下载失败");

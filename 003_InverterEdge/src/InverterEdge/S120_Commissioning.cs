@@ -546,7 +546,7 @@ namespace InverterEdge
 
                                 }
                             }
-                            else if (dtdata.Rows[18][2 * (i + 1) + 1].ToString() != null)
+                            else if (dtdata.Rows[18][2 * (i + 1) + 1].ToString() != "")
                             {
                                 // Codes "1", "2", "5" and "8" map to a motor data input entry; any
                                 // other code gives null. The flags set here make identification
@@ -976,13 +976,13 @@ namespace InverterEdge
                             subnet = GetDriveDeviceSubnet(mydrive.MyDrive);
                             mydrive.subNet = strGetDriveDeviceSubnet(mydrive.MyDrive);
                             // strIPAddress[0] is the source IP, and entry k adds k to its last
-                            // octet.
+                            // octet, so copy k takes entry k + 1.
                             CreateIPAddressArray(mydrive.deviceNumber, mydrive.IPAddress);
 
                             for (int k = 0; k < mydrive.deviceNumber - 1; k++)
                             {
                                 deviceDrive[k] = MyProject.Devices[k + modifyvalueofcopydevice];
-                                SetDriveDeviceNetworkAtrribute(deviceDrive[k], strIPAddress[k], subnet);
+                                SetDriveDeviceNetworkAtrribute(deviceDrive[k], strIPAddress[k + 1], subnet);
 
                             }
                             modifyvalueofcopydevice = modifyvalueofcopydevice + mydrive.deviceNumber - 1;
@@ -993,7 +993,7 @@ namespace InverterEdge
                                 dr = MessageBox.Show("请确认是否要下载设备" + strcopydevicename, "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                                 if (dr == DialogResult.OK)
                                 {
-                                    DownloadDriveDevice(deviceDrive[l], strIPAddress[l], mydrive.subNet);
+                                    DownloadDriveDevice(deviceDrive[l], strIPAddress[l + 1], mydrive.subNet);
                                 }
                                 else
                                 {
@@ -1808,8 +1808,8 @@ namespace InverterEdge
         /// <summary>
         /// Resets faults on the given item: p2104[0] goes to 0, then to 1 after 500 ms, then back
         /// to its original value after 1 s, and r2131 is read again 3 s later. Returns true only
-        /// when a fault was present and the pulse cleared it. No fault, and a fault that stays,
-        /// both return false.
+        /// when a fault stays after the pulse, as the callers expect. No fault, and a fault the
+        /// pulse cleared, both return false.
         /// </summary>
         public static Boolean CheckDriveObjectFault(Device device, int driveobjectno)
         {
@@ -1829,11 +1829,11 @@ namespace InverterEdge
                 F1 = drive1.Parameters.Find("r2131");
                 if (Convert.ToUInt16(F1.Value) > 0)
                 {
-                    return false;
+                    return true;
                 }
                 else
                 {
-                    return true;
+                    return false;
                 }
 
             }

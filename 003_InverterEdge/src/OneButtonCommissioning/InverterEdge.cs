@@ -672,14 +672,14 @@ public void S120_OnButtonCommissioning()
             if (MsgBoxResult == DialogResult.OK)
             {
                 // deviceNumber counts the original, so deviceNumber - 1 copies are made. The
-                // copies are then taken as project.Devices[1] onwards, which assumes the original
-                // is at index 0 and the project holds no other devices. Example: deviceNumber 3
+                // copies are the devices added to the project from here on. Example: deviceNumber 3
                 // makes two copies whose last octet is the original plus 1 and plus 2.
+                int firstCopy = project.Devices.Count;
                 CopyOfDevice(g120.deviceDrive, g120.deviceNumber-1);
                 CreateIPAddressArray(g120.deviceNumber, g120.IPAddress);
                 for (int intDeviceNo = 1; intDeviceNo < g120.deviceNumber; intDeviceNo++)
                 {
-                    deviceDrive[intDeviceNo] = project.Devices[intDeviceNo];
+                    deviceDrive[intDeviceNo] = project.Devices[firstCopy + intDeviceNo - 1];
                     // Every copy joins the subnet object created or read for the original, so all
                     // devices end up on one subnet.
                     SetDriveDeviceNetworkAtrribute(deviceDrive[intDeviceNo], strIPAddress[intDeviceNo], subnet);
@@ -2570,8 +2570,9 @@ public void S120_OnButtonCommissioning()
                 if (!isParsed)
                 {
                     isSuccess = false;
-                    MessageBox.Show("编码器单圈分辨率参数错误！", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                    MessageBox.Show("编码器多圈分辨率参数错误！", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 }
+                if (!isSuccess) return false;
 
                 try
                 {

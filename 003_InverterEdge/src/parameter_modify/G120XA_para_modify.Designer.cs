@@ -129,12 +129,12 @@ namespace parameter_modify
             this.AutoScaleDimensions = new System.Drawing.SizeF(9F, 18F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(370, 270);
-            this.Controls.Add(this.button_Upload);
-            this.Controls.Add(this.button_Write);
-            this.Controls.Add(this.button_Read);
-            this.Controls.Add(this.textBox_Value);
-            this.Controls.Add(this.textBox_Index);
             this.Controls.Add(this.textBox_Para);
+            this.Controls.Add(this.textBox_Index);
+            this.Controls.Add(this.textBox_Value);
+            this.Controls.Add(this.button_Read);
+            this.Controls.Add(this.button_Write);
+            this.Controls.Add(this.button_Upload);
             this.Controls.Add(this.label_Value);
             this.Controls.Add(this.label_Index);
             this.Controls.Add(this.label_Para);

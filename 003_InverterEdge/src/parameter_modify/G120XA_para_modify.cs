@@ -153,7 +153,7 @@ namespace parameter_modify
                     return;
                 }
             }
-            DataRow row = parameterList.Rows.Cast<DataRow>().FirstOrDefault(r => r[0].ToString().Trim().Length > 1 && r[0].ToString().Trim().Substring(1) == number.ToString());
+            DataRow row = parameterList.Rows.Cast<DataRow>().FirstOrDefault(r => r[0].ToString().Trim().Length > 1 && int.TryParse(r[0].ToString().Trim().Substring(1), out int n) && n == number);
             if (row == null)
             {
                 MessageBox.Show("参数列表中没有参数" + number + "！");
@@ -168,6 +168,11 @@ namespace parameter_modify
             try
             {
                 reply = Exchange(row, index, value, out text);
+            }
+            catch (FormatException)
+            {
+                MessageBox.Show("请输入正确的参数值！");
+                return;
             }
             catch (Exception ex)
             {

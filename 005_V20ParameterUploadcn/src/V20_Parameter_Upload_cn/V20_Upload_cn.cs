@@ -607,6 +607,7 @@ namespace V20_Parameter_Upload_cn
             }
             // BytesToRead is at least 2 here, so this raises the DataReceived threshold to the
             // current count. No handler is attached in this class.
+            if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
             sp1.ReceivedBytesThreshold = sp1.BytesToRead;//修改串口SerialPort中BytesToRead属性，必须ReceivedBytesThreshold为1才可以用
             sp1.ReadTimeout = 3000; //读超时三秒
             string returndata = "";

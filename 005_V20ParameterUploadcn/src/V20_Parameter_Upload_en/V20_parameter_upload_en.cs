@@ -729,6 +729,7 @@ namespace V20_Parameter_Upload_en
 
             // Buffer size is taken from the bytes waiting at this moment; bytes that arrive later
             // stay for the next call.
+            if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
             sp1.ReceivedBytesThreshold = sp1.BytesToRead;
             sp1.ReadTimeout = 3000;
             string Data = "";

@@ -1,0 +1,141 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using G120XA_Onebuttontuning;
+using G120XA_Parameter_Upload_en;
+using V20_Parameter_Upload_cn;
+using V20_Parameter_Upload_en;
+using Xunit;
+
+// The serial jobs of 001 and 005 through the drive stand-in: the parameter uploads into the backup
+// workbooks and the one-button tuning, with the message boxes answered as a user would.
+public class SerialJobsTests
+{
+    // Values for the listed parameters that the shipped table leaves at 0.
+    const string Values = "p840 U32 0 0x082AFC00\np2051 U32 8 0x0034FC00 0x003FFC01 0\nr2114 U32 2 86400000 12\nr2124 I32 2 -5 70000\nr3925 U32 0 5";
+    const string MotorData = "p300=12 p304=380 p305=2.1 p307=0.75 p308=0.82 p310=60 p311=1750 p1300=2 p10=0";
+
+    /// <summary>A working folder with the named workbook in its C:\Siemens Drive, as the window deploys it.</summary>
+    static string Deploy(string workbook)
+    {
+        string drive = Support.WorkFolder();
+        Directory.CreateDirectory(drive);
+        File.Copy(Path.Combine(Directory.GetParent(Environment.CurrentDirectory).FullName, workbook), Path.Combine(drive, workbook));
+        return drive;
+    }
+
+    /// <summary>Runs the job on its own thread while this one answers the message boxes.</summary>
+    static void Run(Action job, int seconds = 60)
+    {
+        Exception error = null;
+        var thread = new Thread(() => { try { job(); } catch (Exception e) { error = e; } }) { IsBackground = true };
+        thread.Start();
+        Support.Pump(() => !thread.IsAlive, seconds);
+        if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    /// <summary>"number=value" of each filled row of the backup workbook.</summary>
+    static string Backup(string drive, string workbook)
+    {
+        DataTable rows = new G120XA_Upload_en().ReadSheet1ofExcel(Path.Combine(drive, workbook));
+        return string.Join(" ", rows.Rows.Cast<DataRow>().Select(r => r[0] + "=" + r[4]));
+    }
+
+    /// <summary>"name=value" as the drive holds them ("p2051[1]" for an index); BICO values in hex.</summary>
+    static string Holds(Drive drive, string names)
+    {
+        return string.Join(" ", names.Split(' ').Select(n =>
+        {
+            string[] p = n.Split('[', ']');
+            string v = drive.Get(p[0], 0, p.Length > 1 ? int.Parse(p[1]) : 0);
+            return n + "=" + (long.TryParse(v, out long x) && x > 0xFFFF ? "0x" + x.ToString("X8") : v);
+        }));
+    }
+
+    static string Names(string state) => string.Join(" ", state.Split(' ').Select(e => e.Split('=')[0]));
+
+    [Fact]
+    public void G120XAUploadFillsTheBackupAndSetsTheBaudRateBack()
+    {
+        string drive = Deploy("G120XA parameter backup.xlsx");
+        using (var user = new User())
+        using (var sim = new Drive(Values))
+        {
+            Run(() => new G120XA_Upload_en().Upload_cn(sim.Port));
+            Assert.Equal("upload complete", user.Seen.Last());
+            Assert.Equal("6", sim.Get("p2010"));
+        }
+        Assert.Equal("p10=0 r2=31 p840=r2090[0] r899=0031Hex p1082=1500 p2020=6 p2051[0]=r52[0] p2051[1]=r63[1] p2051[2]=0000 "
+            + "p2051[3]=0000 p2051[4]=0000 p2051[5]=0000 p2051[6]=0000 p2051[7]=0000 r2114[0]=86400000 r2114[1]=12 "
+            + "r2124[0]=-5 r2124[1]=70000 r3925=00000005Hex p2040=100", Backup(drive, "G120XA parameter backup.xlsx"));
+    }
+
+    [Theory]
+    [InlineData("cn", "上传结束")]
+    [InlineData("en", "upload complete")]
+    public void V20UploadFillsTheBackupAndSetsP10Back(string language, string done)
+    {
+        string drive = Deploy("V20 parameter backup.xlsx");
+        using (var user = new User())
+        using (var sim = new Drive("p10 U16 0 1\n" + Values))
+        {
+            Run(() => { if (language == "cn") new V20_Upload_cn().Upload_cn(sim.Port); else new V20_Upload_en().Upload_en(sim.Port); });
+            Assert.Equal(done, user.Seen.Last());
+            Assert.Equal("p10=1 p2010=6", Holds(sim, "p10 p2010"));
+        }
+        Assert.Equal("p300=0 p304=400 p840=r2090[0] r899=0031Hex p1082=1500 p2020=6 r2114[0]=86400000 r2114[1]=12 r2124[0]=-5 r2124[1]=70000",
+            Backup(drive, "V20 parameter backup.xlsx"));
+    }
+
+    [Fact]
+    public void UploadWithoutDriveSaysCommunicationFailedAndWritesNothing()
+    {
+        string drive = Deploy("G120XA parameter backup.xlsx");
+        string port = "/dev/ttyUSB19", far = Path.Combine(Path.GetTempPath(), "nodrive.pty");
+        byte[] before = File.ReadAllBytes(Path.Combine(drive, "G120XA parameter backup.xlsx"));
+        using (var user = new User())
+        using (var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false }))
+        {
+            Support.Pump(() => File.Exists(port), 10);
+            try { Run(() => new G120XA_Upload_en().Upload_cn(port)); }
+            finally { socat.Kill(); }
+            Assert.StartsWith("Communication Failed", user.Seen.Last());
+        }
+        Assert.Equal(before, File.ReadAllBytes(Path.Combine(drive, "G120XA parameter backup.xlsx")));
+    }
+
+    [Fact]
+    public void TuningSetsMotorDataIdentifiesAndSetsTheMacro()
+    {
+        Deploy("G120XA_Device_List.xlsm");
+        using (var user = new User())
+        using (var sim = new Drive())
+        {
+            Run(() => new Onebuttontuing().OneButtonTuning(sim.Port), 240);
+            Assert.Equal("Parameter have been set ", user.Seen.Last());
+            string state = MotorData + " r3925=5 p1910=0 p15=51 p1080=10 p1082=1750 p1120=5 p1121=5 p640=3.2 p2020=8 p2040=200 "
+                + "p840=0x082AFC00 p844=0x082AFC01 p848=0x082AFC02 p2103=0x082AFC07 p2104=0x02D2FC05 p1055=0x082AFC08 p1056=0x082AFC09 "
+                + "p2051[0]=0x0034FC00 p2051[1]=0x003FFC01 p971=0";
+            Assert.Equal(state, Holds(sim, Names(state)));
+        }
+    }
+
+    [Fact]
+    public void TuningDeclinedSetsOnlyTheMotorData()
+    {
+        Deploy("G120XA_Device_List.xlsm");
+        using (var user = new User(t => t.Contains("identif") ? DialogResult.Cancel : DialogResult.OK))
+        using (var sim = new Drive())
+        {
+            Run(() => new Onebuttontuing().OneButtonTuning(sim.Port));
+            Assert.Equal("Macro parameter setting failed,motor parameters setting are completed.", user.Seen.Last());
+            string state = MotorData + " r3925=0 p15=0 p1082=1500 p971=1";
+            Assert.Equal(state, Holds(sim, Names(state)));
+        }
+    }
+}
