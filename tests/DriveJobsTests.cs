@@ -23,13 +23,9 @@ public class DriveJobsTests
     const string Macro202 = MotorData + " p15=51 p1080=10 p1082=1750 p1120=5 p1121=5 p640=3.2 p2020=8 p2040=200 p840=0x082AFC00 p844=0x082AFC01 "
         + "p848=0x082AFC02 p2103=0x082AFC07 p2104=0x02D2FC05 p1055=0x082AFC08 p1056=0x082AFC09 p2051[0]=0x0034FC00 p2051[1]=0x003FFC01";
 
-    static DriveJobsTests() { typeof(Drive).GetField("count", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 40); } //DEV-ONLY
-
     static Window Open()
     {
         Support.WorkFolder();
-        //DEV-ONLY
-        foreach (var n in new[] { "S120_Device_List.xlsx", "G130_Device_List.xlsx" }) { var p = Path.Combine(Path.GetDirectoryName(Environment.CurrentDirectory), n); if (!File.Exists(p)) File.WriteAllText(p, ""); }
         Window.currentForm = null; // as at a program start
         var window = new Window();
         window.Show();
@@ -85,7 +81,7 @@ public class DriveJobsTests
         return n + "=" + (long.TryParse(v, out long x) && x > 0xFFFF ? "0x" + x.ToString("X8") : v);
     }));
 
-    /// <summary>A 16-bit value the drive stand-in keeps in a parameter it types FLOAT: the stored bits.</summary>
+    /// <summary>A 16-bit value (V20 type) that the drive stand-in keeps in a parameter it types FLOAT (G120 type): the stored bits.</summary>
     static string Bits(string value) => BitConverter.ToInt32(BitConverter.GetBytes(float.Parse(value, CultureInfo.InvariantCulture)), 0).ToString();
 
     /// <summary>Puts a row before the END row of a parameter list in the parent folder.</summary>
@@ -127,11 +123,13 @@ public class DriveJobsTests
             ChoosePort(window, sim.Port);
             Run(window, "v20ToolStripMenuItem_Click", 30);
             Assert.Equal("装置参数设置完成", user.Seen.Last());
-            Assert.Equal("p10=0 p304=400 p305=1.9 p307=0.75 p308=0.8 p310=50 p311=1395 p717=0",
-                string.Join(" ", "p10 p304 p305 p307 p308 p310 p311 p717".Split(' ').Select(n => n + "=" + (n == "p304" || n == "p311" ? Bits(sim.Get(n)) : sim.Get(n)))));
+            string state = "p10=0 p305=1.9 p307=0.75 p308=0.8 p310=50 p717=0";
+            Assert.Equal(state, Holds(sim, state));
+            Assert.Equal(new[] { "400", "1395" }, new[] { "p304", "p311" }.Select(n => Bits(sim.Get(n))));
 
             // A port with no drive behind it: the first row's write gets no reply.
             string port = "/dev/ttyUSB18", far = Path.GetTempFileName() + ".pty";
+            File.Delete(port); // a link left by an earlier run
             using (var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false }))
             {
                 Support.Pump(() => File.Exists(port), 10);

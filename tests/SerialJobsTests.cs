@@ -98,6 +98,7 @@ public class SerialJobsTests
         string drive = Deploy("G120XA parameter backup.xlsx");
         string port = "/dev/ttyUSB19", far = Path.Combine(Path.GetTempPath(), "nodrive.pty");
         byte[] before = File.ReadAllBytes(Path.Combine(drive, "G120XA parameter backup.xlsx"));
+        File.Delete(port); // a link left by an earlier run
         using (var user = new User())
         using (var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false }))
         {

@@ -79,7 +79,7 @@ sealed class Drive : IDisposable
     readonly string dump = Path.GetTempFileName();
     readonly Process socat, sim;
 
-    /// <summary>extra: lines of the params.txt format that add to or override the shipped table.</summary>
+    /// <summary>extra: lines of the params.txt format that add parameters or set values of the shipped table.</summary>
     public Drive(string extra = "", bool serial = true)
     {
         string dir = Path.GetDirectoryName(dump), far = dump + ".pty", table = dump + ".params";
@@ -89,6 +89,7 @@ sealed class Drive : IDisposable
         string args = "--params " + table + " --dump " + dump + " --idtime 300 --tcp 127.0.0.1:" + tcp;
         if (serial)
         {
+            File.Delete(Port); // a link left by an earlier run
             socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false });
             Support.Pump(() => File.Exists(Port) && File.Exists(far), 10);
             args += " --serial " + far;

@@ -135,7 +135,7 @@ namespace G120XAPN_Onebuttontuning
                     && W(2103, S7Parameter.DWord(0x082AFC07), "Write P2103_202 failure")
                     && W(2104, S7Parameter.DWord(0x02D2FC05), "Write P2104_202 failure")
                     && W(1055, S7Parameter.DWord(0x082AFC08), "Write P1055_202 failure")
-                    && W(1056, S7Parameter.DWord(0x082AFC08), "Write P1056_202 failure")
+                    && W(1056, S7Parameter.DWord(0x082AFC09), "Write P1056_202 failure")
                     && W(2051, S7Parameter.DWord(0x0034FC00), "Write P2051_202 failure")
                     && W(2051, S7Parameter.DWord(0x003FFC01), "Write P2051_202 failure", 1)
                     && Rated(0, "_202")
