@@ -211,14 +211,3 @@ namespace Siemens.Engineering.Cax
         }
     }
 }
-
-// Namespaces that the callers import without using a type from them.
-namespace Siemens.Engineering.SW { internal static class Namespace { } }
-namespace Siemens.Engineering.Compiler { internal static class Namespace { } }
-namespace Siemens.Engineering.Connection.Utilities { internal static class Namespace { } }
-namespace Siemens.Engineering.Download.Messages { internal static class Namespace { } }
-namespace Siemens.Engineering.Download.Utilities { internal static class Namespace { } }
-namespace Siemens.Engineering.HW.Extensions { internal static class Namespace { } }
-namespace Siemens.Engineering.HW.Utilities { internal static class Namespace { } }
-namespace Siemens.Engineering.MC.Drives.UserDefinedPages { internal static class Namespace { } }
-namespace Siemens.Engineering.Online.NodeInformation { internal static class Namespace { } }

@@ -10,14 +10,12 @@ using Siemens.Engineering.Library.MasterCopies;  // Namespace for MasterCopy
 using Siemens.Engineering.MC.Drives;
 using Siemens.Engineering.MC.Drives.DFI;
 using Siemens.Engineering.MC.Drives.Enums;
-using Siemens.Engineering.SW; // The Openness API (automation software)
 using Siemens.Engineering.Cax; //Import and Export Device
 using Siemens.Engineering.Connection;
 using Siemens.Engineering.HW;
 using Siemens.Engineering.HW.Features;
 using Siemens.Engineering.Download;
 using Siemens.Engineering.Download.Configurations;
-using Siemens.Engineering.Download.Messages;
 using Siemens.Engineering.Upload; //Upload the device
 using Siemens.Engineering.Upload.Configurations;
 using Siemens.Engineering.Online;
