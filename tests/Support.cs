@@ -112,6 +112,6 @@ sealed class Drive : IDisposable
 
     public void Dispose()
     {
-        foreach (var p in new[] { sim, socat }) if (p != null && !p.HasExited) p.Kill();
+        foreach (var p in new[] { sim, socat }) if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(); }
     }
 }

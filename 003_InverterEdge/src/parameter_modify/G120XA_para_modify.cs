@@ -50,7 +50,7 @@ namespace parameter_modify
                 part.append = Encode(value, part.append.Length, cmd.data_type, cmd.flag == param_flag.BI || cmd.flag == param_flag.CI);
                 part.mode = part.append.Length == 4 ? "2" : "3";
             }
-            part.resp = Transfer(part.to_string());
+            part.resp = Transfer(comPort, part.to_string());
             text = "";
             cmd.resolve_resp(part, ref text);
             return part.resp;
@@ -65,7 +65,7 @@ namespace parameter_modify
         /// The value field in the form the read shows it: a number, "...Hex", or for a BICO input
         /// "r722[0]" (also "r722.0", or 0/1).
         /// </summary>
-        protected static string Encode(string value, int width, string dataType, bool bico)
+        internal static string Encode(string value, int width, string dataType, bool bico)
         {
             Match source = Regex.Match(value, @"^[rR](\d+)[\[.](\d+)\]?$");
             if (bico && source.Success)
@@ -90,7 +90,7 @@ namespace parameter_modify
         /// One request and its reply (upper-case hex, read by its length byte), at the line settings
         /// the drive is normally at (9600 8E1, as the one-button tuning sends).
         /// </summary>
-        protected string Transfer(string frame)
+        internal static string Transfer(string comPort, string frame)
         {
             using (SerialPort sp = new SerialPort(comPort, 9600, Parity.Even, 8, StopBits.One))
             {

@@ -31,7 +31,7 @@ namespace parameter_modify
                 part.append = Encode(value, part.append.Length, cmd.data_type, cmd.flag == param_flag.BI || cmd.flag == param_flag.CI);
                 part.mode = part.append.Length == 4 ? "2" : "3";
             }
-            part.resp = Transfer(part.to_string());
+            part.resp = Transfer(comPort, part.to_string());
             text = "";
             cmd.resolve_resp(part, ref text);
             return part.resp;
