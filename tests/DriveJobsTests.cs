@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -81,9 +80,6 @@ public class DriveJobsTests
         return n + "=" + (long.TryParse(v, out long x) && x > 0xFFFF ? "0x" + x.ToString("X8") : v);
     }));
 
-    /// <summary>A 16-bit value (V20 type) that the drive stand-in keeps in a parameter it types FLOAT (G120 type): the stored bits.</summary>
-    static string Bits(string value) => BitConverter.ToInt32(BitConverter.GetBytes(float.Parse(value, CultureInfo.InvariantCulture)), 0).ToString();
-
     /// <summary>Puts a row before the END row of a parameter list in the parent folder.</summary>
     static void ListAlso(string list, params string[] cells)
     {
@@ -116,16 +112,15 @@ public class DriveJobsTests
     [Fact]
     public void V20TuningWritesTheListAndNamesTheFirstWriteThatFails()
     {
-        using (var sim = new Drive("p717 U16 0 5"))
+        using (var sim = new Drive("p717 U16 0 5\np304 U16 0 0\np311 U16 0 0"))
         using (var user = new User())
         using (var window = Open())
         {
             ChoosePort(window, sim.Port);
             Run(window, "v20ToolStripMenuItem_Click", 30);
             Assert.Equal("装置参数设置完成", user.Seen.Last());
-            string state = "p10=0 p305=1.9 p307=0.75 p308=0.8 p310=50 p717=0";
+            string state = "p10=0 p304=400 p305=1.9 p307=0.75 p308=0.8 p310=50 p311=1395 p717=0";
             Assert.Equal(state, Holds(sim, state));
-            Assert.Equal(new[] { "400", "1395" }, new[] { "p304", "p311" }.Select(n => Bits(sim.Get(n))));
 
             // A port with no drive behind it: the first row's write gets no reply.
             string port = "/dev/ttyUSB18", far = Path.GetTempFileName() + ".pty";

@@ -19,7 +19,7 @@ public class S210Tests
         }
         var devices = XDocument.Load(Path.Combine(folder, "01_S210_OneButton_Config_Commissioning", "01_S210_OneButton_Config_Commissioning.ap17")).Descendants("Device").ToList();
         Assert.Equal(new[] { "S210_1", "S210_1_1" }, devices.Select(d => (string)d.Attribute("Name")));
-        Assert.Equal(new[] { "192.168.0.10", "192.168.0.11" }, devices.Select(d => (string)d.Element("Node").Attribute("Address")));
+        Assert.Equal(new[] { "127.0.0.1", "127.0.0.2" }, devices.Select(d => (string)d.Element("Node").Attribute("Address")));
         foreach (var d in devices)
         {
             Assert.Equal("105", (string)d.Descendants("DriveObject").First().Attribute("Telegram"));

@@ -79,7 +79,7 @@ sealed class Drive : IDisposable
     readonly string dump = Path.GetTempFileName();
     readonly Process socat, sim;
 
-    /// <summary>extra: lines of the params.txt format that add parameters or set values of the shipped table.</summary>
+    /// <summary>extra: lines of the params.txt format that add to or replace lines of the shipped table.</summary>
     public Drive(string extra = "", bool serial = true)
     {
         string dir = Path.GetDirectoryName(dump), far = dump + ".pty", table = dump + ".params";

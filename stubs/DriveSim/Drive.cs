@@ -38,7 +38,7 @@ namespace DriveSim
                 int dobj, no, idx;
                 char letter = ParseName(f[0], out dobj, out no, out idx);
                 ParamDef d;
-                if (!defs.TryGetValue(no, out d))
+                if (dobj == 0 || !defs.TryGetValue(no, out d)) // a later definition replaces an earlier one
                     defs[no] = d = new ParamDef { Letter = letter, Type = f[1].ToUpperInvariant(), Count = int.Parse(f[2]) };
                 uint[] init = f.Skip(3).Select(v => Parse(d, v)).ToArray();
                 if (dobj == 0 && d.Init == null) d.Init = init;
