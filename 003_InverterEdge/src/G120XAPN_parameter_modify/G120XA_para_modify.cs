@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -11,37 +10,28 @@ using Sharp7;
 namespace G120XAPN_parameter_modify
 {
     /// <summary>
-    /// 在线修改参数 for G120X/G120XA over PROFINET: reads or writes one parameter over S7 at ip.
-    /// The parameter list of the upload (the one the serial window uses) gives the data type, and
-    /// so the byte count (2 for I16/U16/U8, else 4, as the upload sends) and the value format; a
-    /// read has no value to judge it from. The connection is made only for each access.
+    /// 在线修改参数 for G120X/G120XA over PROFINET: the serial window's fields and parameter list,
+    /// with each read or write going over S7 at ip instead of a USS frame. The data type from the
+    /// list gives the byte count (2 for I16/U16/U8, else 4, as the upload sends) and the value
+    /// format; a read has no value to judge it from. The connection is made only for each access.
+    /// No upload class exists for PROFINET, so the upload button is hidden.
     /// </summary>
-    public partial class G120XA_para_modify : Form
+    public class G120XA_para_modify : parameter_modify.G120XA_para_modify
     {
         private string ip;
-        private DataTable parameterList;
 
-        public G120XA_para_modify(string ip)
+        public G120XA_para_modify(string ip) : base(null)
         {
-            InitializeComponent();
             this.ip = ip;
-        }
-
-        private void button_Read_Click(object sender, EventArgs e)
-        {
-            Access(null);
-        }
-
-        private void button_Write_Click(object sender, EventArgs e)
-        {
-            Access(textBox_Value.Text.Trim());
+            this.Text = "G120X/G120XA_PN在线修改参数";
+            button_Upload.Visible = false;
         }
 
         /// <summary>
         /// Reads (value null) or writes the parameter in the fields. The value is a number,
         /// "...Hex", or for a BICO input "r722[0]" / "r722.0", as a read shows it.
         /// </summary>
-        private void Access(string value)
+        protected override void Access(string value)
         {
             int number;
             int index;
@@ -55,7 +45,7 @@ namespace G120XAPN_parameter_modify
             {
                 try
                 {
-                    parameterList = new G120XA_Upload_en().ReadSheet1ofExcel(Path.Combine(Directory.GetParent(Environment.CurrentDirectory).FullName, "G120XA parameter list-202008_V1.03En.xlsx"));
+                    parameterList = ReadParameterList();
                 }
                 catch
                 {

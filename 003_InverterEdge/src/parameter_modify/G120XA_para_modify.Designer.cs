@@ -151,12 +151,12 @@ namespace parameter_modify
         private System.Windows.Forms.Label label_Para;
         private System.Windows.Forms.Label label_Index;
         private System.Windows.Forms.Label label_Value;
-        private System.Windows.Forms.TextBox textBox_Para;
-        private System.Windows.Forms.TextBox textBox_Index;
-        private System.Windows.Forms.TextBox textBox_Value;
+        protected System.Windows.Forms.TextBox textBox_Para;
+        protected System.Windows.Forms.TextBox textBox_Index;
+        protected System.Windows.Forms.TextBox textBox_Value;
         private System.Windows.Forms.Button button_Read;
         private System.Windows.Forms.Button button_Write;
-        private System.Windows.Forms.Button button_Upload;
+        protected System.Windows.Forms.Button button_Upload;
         private System.ComponentModel.BackgroundWorker backgroundWorker_Upload;
     }
 }

@@ -23,7 +23,7 @@ namespace parameter_modify
         /// The upload's parameter list (number, description, data type, modify condition, ...),
         /// read on first use. The data type decides the frame width and the value format.
         /// </summary>
-        private DataTable parameterList;
+        protected DataTable parameterList;
 
         public G120XA_para_modify(string comPort)
         {
@@ -132,7 +132,7 @@ namespace parameter_modify
         /// Reads (value null) or writes the parameter in the fields; a read shows the value, a
         /// write the drive's echo.
         /// </summary>
-        private void Access(string value)
+        protected virtual void Access(string value)
         {
             int number;
             int index;
