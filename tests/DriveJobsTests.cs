@@ -95,7 +95,7 @@ public class DriveJobsTests
     }
 
     [Fact]
-    public void PortChosenInTheDialogCarriesTheG120XATuningToThatDrive()
+    public void PortChosenInTheDialogCarriesTheG120XATuningToThatDriveTwice()
     {
         using (var sim = new Drive())
         using (var user = new User(t => t.Contains("identif") ? DialogResult.Cancel : DialogResult.OK)) // motor data only, to keep the run short
@@ -103,9 +103,15 @@ public class DriveJobsTests
         {
             ChoosePort(window, sim.Port);
             Assert.Equal(sim.Port, window.comPort);
-            Run(window, "g120XAToolStripMenuItem_Click", 60);
-            Assert.Equal("Macro parameter setting failed,motor parameters setting are completed.", user.Seen.Last());
-            Assert.Equal(MotorData, Holds(sim, MotorData));
+            int seconds = 60;
+            for (int run = 0; run < 2; run++) // the second run opens the port again and takes about the time of the first
+            {
+                DateTime start = DateTime.Now;
+                Run(window, "g120XAToolStripMenuItem_Click", seconds);
+                seconds = (int)((DateTime.Now - start).TotalSeconds * 1.5);
+                Assert.Equal("Macro parameter setting failed,motor parameters setting are completed.", user.Seen.Last());
+                Assert.Equal(MotorData, Holds(sim, MotorData));
+            }
         }
     }
 

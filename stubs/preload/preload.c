@@ -1,7 +1,8 @@
 /* Stand-in for two Windows facilities the code expects, loaded with LD_PRELOAD under Mono on Linux:
  * 1. Serial ports on a socat pty pair: tcsetattr counts EINVAL as success (a pty drops PARENB) and
  *    tcgetattr returns the settings last set on the fd; the modem-line ioctls (TIOCMGET/SET/BIS/BIC)
- *    succeed on a pty, and TIOCMGET reports DSR|CTS|CD.
+ *    succeed on a pty, and TIOCMGET reports DSR|CTS|CD. A terminal opened through open/open64 starts
+ *    with an empty input queue, as a serial port does when it is opened (a pty keeps what was sent to it).
  * 2. Windows paths: every '\' in a path given to the file calls below becomes '/', so that
  *    "C:\Siemens Drive\x", "C:\Siemens Drive/x" and "C:/Siemens Drive/x" all name ./C:/Siemens Drive/x.
  * Build: gcc -shared -fPIC -o preload.so preload.c -ldl */
@@ -14,6 +15,7 @@
 #include <string.h>
 #include <dirent.h>
 #include <termios.h>
+#include <unistd.h>
 #include <sys/ioctl.h>
 #include <sys/stat.h>
 
@@ -71,16 +73,23 @@ static mode_t mode_arg(int flags, va_list ap)
     return (flags & (O_CREAT | O_TMPFILE)) ? va_arg(ap, mode_t) : 0;
 }
 
+/* A terminal starts with an empty input queue. */
+static int flushed(int fd)
+{
+    if (fd >= 0 && isatty(fd)) tcflush(fd, TCIFLUSH);
+    return fd;
+}
+
 int open(const char *p, int flags, ...)
 {
     REAL(open); char b[PATH_MAX]; va_list ap; va_start(ap, flags); mode_t m = mode_arg(flags, ap); va_end(ap);
-    return real(fix(p, b), flags, m);
+    return flushed(real(fix(p, b), flags, m));
 }
 
 int open64(const char *p, int flags, ...)
 {
     REAL(open64); char b[PATH_MAX]; va_list ap; va_start(ap, flags); mode_t m = mode_arg(flags, ap); va_end(ap);
-    return real(fix(p, b), flags, m);
+    return flushed(real(fix(p, b), flags, m));
 }
 
 #define WRAP1(ret, name, T2) ret name(const char *p, T2 a) { REAL(name); char b[PATH_MAX]; return real(fix(p, b), a); }
