@@ -118,7 +118,7 @@ public class DriveJobsTests
     [Fact]
     public void V20TuningWritesTheListAndNamesTheFirstWriteThatFails()
     {
-        using (var sim = new Drive("p717 U16 0 5\np304 U16 0 0\np311 U16 0 0"))
+        using (var sim = new Drive(Drive.V20))
         using (var user = new User())
         using (var window = Open())
         {
@@ -150,7 +150,7 @@ public class DriveJobsTests
     [InlineData("v20ToolStripMenuItem1_Click", "V20 parameter list-202005_V3.97Cn.xlsx", "V20 parameter backup.xlsx", "上传结束")]
     public void ParameterWindowWritesReadsBackReportsAMissingParameterAndUploads(string handler, string list, string backup, string done)
     {
-        using (var sim = new Drive())
+        using (var sim = new Drive(handler.StartsWith("v20") ? Drive.V20 : ""))
         using (var user = new User())
         using (var window = Open())
         {

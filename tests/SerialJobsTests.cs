@@ -82,7 +82,7 @@ public class SerialJobsTests
     {
         string drive = Deploy("V20 parameter backup.xlsx");
         using (var user = new User())
-        using (var sim = new Drive("p10 U16 0 1\n" + Values))
+        using (var sim = new Drive(Drive.V20 + "p10 U16 0 1\n" + Values))
         {
             Run(() => { if (language == "cn") new V20_Upload_cn().Upload_cn(sim.Port); else new V20_Upload_en().Upload_en(sim.Port); });
             Assert.Equal(done, user.Seen.Last());

@@ -78,6 +78,8 @@ sealed class Drive : IDisposable
     public readonly string Port = "/dev/ttyUSB" + (Process.GetCurrentProcess().Id % 1000 * 10 + count++ % 10);
     readonly string dump = Path.GetTempFileName();
     readonly Process socat, sim;
+    /// <summary>The lines that make the drive stand-in a V20, as ./start.sh v20 reads them.</summary>
+    public static readonly string V20 = File.ReadAllText(Path.Combine(Support.Root, "stubs", "DriveSim", "v20.txt"));
 
     /// <summary>extra: lines of the params.txt format that add to or replace lines of the shipped table.</summary>
     public Drive(string extra = "", bool serial = true)
