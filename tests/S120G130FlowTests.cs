@@ -38,7 +38,7 @@ public class S120G130FlowTests
             var drive = Type.GetType("Siemens.Engineering.Online.Drive, Siemens.Engineering").GetMethod("At", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "127.0.0.1" });
             ((List<Dictionary<string, object>>)drive.GetType().GetField("Values", Private).GetValue(drive))[2]["r2131"] = 1;
         };
-        using (var drive = new Drive("3:p2098 U16 0 1", false))
+        using (var drive = new Drive(serial: false))
         using (var user = new User(t => { if (t.StartsWith("请确认是否对整流模块")) fault(); return DialogResult.OK; }))
         {
             var project = Run("s120ToolStripMenuItem_Click", Path.Combine(folder, "01_S120_OneButton_Config_Commissioning"), user);
@@ -68,7 +68,7 @@ public class S120G130FlowTests
     public void G130NewProjectIsBuiltIdentifiedCopiedAndExported()
     {
         string folder = Support.WorkFolder();
-        using (var drive = new Drive("2:p2098 U16 0 1", false))
+        using (var drive = new Drive(serial: false))
         using (var user = new User())
         {
             var project = Run("g130ToolStripMenuItem_Click", Path.Combine(folder, "01_G130_OneButton_Config_Commissioning"), user);

@@ -35,7 +35,7 @@ namespace Siemens.Engineering.MC.Drives
         internal OnlineDriveObjectContainer(Device device, int index)
         {
             OnlineDriveObjects = new OnlineDriveObjectComposition(device.Online == null ? new OnlineDriveObject[0]
-                : new[] { new OnlineDriveObject(new DriveParameterComposition(device.Online.Values, index, true)) });
+                : new[] { new OnlineDriveObject(new DriveParameterComposition(device.Online.Values, index, device.Online)) });
         }
         public OnlineDriveObjectComposition OnlineDriveObjects { get; }
     }
@@ -61,7 +61,7 @@ namespace Siemens.Engineering.MC.Drives
             Telegrams = new TelegramComposition();
         }
 
-        public DriveParameterComposition Parameters => new DriveParameterComposition(Device.Values, Index, false);
+        public DriveParameterComposition Parameters => new DriveParameterComposition(Device.Values, Index, null);
         public TelegramComposition Telegrams { get; }
 
         internal override object Service(Type type) => type == typeof(DriveFunctionInterface) ? new DriveFunctionInterface(this) : null;
@@ -115,9 +115,9 @@ namespace Siemens.Engineering.MC.Drives
         static readonly Regex Pattern = new Regex(@"^([pr])(\d+)(?:\[(\d+)\])?$");
         readonly List<Dictionary<string, object>> set;
         internal readonly int Index;
-        readonly bool online;
+        readonly Drive online;   // the drive written to online, null offline
 
-        internal DriveParameterComposition(List<Dictionary<string, object>> set, int index, bool online)
+        internal DriveParameterComposition(List<Dictionary<string, object>> set, int index, Drive online)
         {
             this.set = set;
             Index = index;
@@ -142,7 +142,9 @@ namespace Siemens.Engineering.MC.Drives
         {
             if (key[0] == 'r') throw new InvalidOperationException("Parameter " + key + " is read-only.");
             set[Index][key] = value;
-            if (online) Drive.React(set[Index], key, value);
+            if (online == null) return;
+            Drive.React(set[Index], key, value);
+            online.Send(Index, key, value);
         }
     }
 

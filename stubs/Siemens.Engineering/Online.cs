@@ -1,6 +1,7 @@
 // Stand-in for the engineering host's API: the host program cannot run here (see the README).
 // Connection lookup, download, upload and going online. The drives that downloads reach are kept in
-// memory by IP address; a drive reacts to the commissioning parameters the way a drive does.
+// memory by IP address; a drive reacts to the commissioning parameters the way a drive does, and a
+// number written online also reaches the drive stand-in (stubs/DriveSim) that serves the address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using Siemens.Engineering.Connection;
 using Siemens.Engineering.Download.Configurations;
 using Siemens.Engineering.HW;
 using Siemens.Engineering.Upload.Configurations;
+using Sharp7;
 
 namespace Siemens.Engineering.Online
 {
@@ -16,6 +18,7 @@ namespace Siemens.Engineering.Online
     {
         static readonly Dictionary<string, Drive> network = new Dictionary<string, Drive>();
         internal List<Dictionary<string, object>> Values;
+        internal string Address;
 
         internal static Drive At(string address)
         {
@@ -26,7 +29,7 @@ namespace Siemens.Engineering.Online
         {
             lock (network)
             {
-                if (!network.TryGetValue(address, out var drive)) network[address] = drive = new Drive();
+                if (!network.TryGetValue(address, out var drive)) network[address] = drive = new Drive { Address = address };
                 drive.Values = Copy(values);
                 return drive;
             }
@@ -49,6 +52,25 @@ namespace Siemens.Engineering.Online
                 case "p1910": case "p1960": case "p971": values[key] = 0; break;
                 case "p2104": values.Remove("r2131"); break;
             }
+        }
+
+        /// <summary>
+        /// Writes a number (key pNNN or pNNN[i]) to the drive stand-in at this address through the S7 stand-in,
+        /// drive object = index + 1, as the flows count drive objects for S7; where none serves the address, nothing more happens.
+        /// </summary>
+        internal void Send(int index, string key, object value)
+        {
+            if (!(value is IConvertible) || value is string) return;
+            var client = new S7Client();
+            if (client.ConnectTo(Address, 0, 0) != 0) return;
+            var name = key.TrimEnd(']').Split('[');
+            var buffer = new byte[4];
+            if (value is float || value is double) S7.SetRealAt(buffer, 0, Convert.ToSingle(value));
+            else S7.SetDWordAt(buffer, 0, unchecked((uint)Convert.ToInt64(value)));
+            var write = new S7MultiVar(client);
+            write.Add(S7Consts.S7AreaDB, S7Consts.S7WLByte, int.Parse(name[0].Substring(1)), (index + 1) * 1024 + (name.Length > 1 ? int.Parse(name[1]) : 0), 4, ref buffer);
+            write.Write();
+            client.Disconnect();
         }
     }
 
