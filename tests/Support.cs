@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -53,6 +54,10 @@ sealed class User : IDisposable
 
     public User(Func<string, DialogResult> answer = null)
     {
+        // Mono's WinForms posts every completion (a BackgroundWorker's among them) through one control that
+        // its sync context makes on the thread that first needs it; that must be this thread, whose loop runs,
+        // not a job's thread that shows the first message box and then ends.
+        RuntimeHelpers.RunClassConstructor(typeof(WindowsFormsSynchronizationContext).TypeHandle);
         timer.Tick += (s, e) =>
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
