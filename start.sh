@@ -5,7 +5,7 @@
 # ./start.sh v20 starts the drive stand-in as a V20 (its table: params.txt, then v20.txt).
 set -euo pipefail
 cd "$(dirname "$0")"
-[ -f stubs/preload/preload.so ] || gcc -shared -fPIC -o stubs/preload/preload.so stubs/preload/preload.c -ldl
+[ stubs/preload/preload.so -nt stubs/preload/preload.c ] || gcc -shared -fPIC -o stubs/preload/preload.so stubs/preload/preload.c -ldl
 [ -f 003_InverterEdge/bin/Debug/InverterEdge.exe ] && [ -f stubs/DriveSim/bin/Debug/DriveSim.exe ] || dotnet build InverterEdge.slnx -nologo -v q
 run=003_InverterEdge/data/run
 mkdir -p "$run/C:"
