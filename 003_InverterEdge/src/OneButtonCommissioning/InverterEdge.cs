@@ -3262,11 +3262,14 @@ public void S120_OnButtonCommissioning()
 
         }
         /// <summary>
-        /// The status text is reset whether the run finished, returned early or threw.
+        /// The status text is reset whether the run finished, returned early or threw. A run that
+        /// threw also reports its error.
         /// </summary>
         private void backgroundWorker_Openness_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             toolStripStatusLabel1.Text = "当前状态：空闲";
+            if (e.Error != null)
+                MessageBox.Show("一键调试出错，原因：" + e.Error.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
         }
 
         private void v20ToolStripMenuItem_Click(object sender, EventArgs e)
