@@ -156,6 +156,7 @@ public class G120FlowTests
 
     [Theory]
     [InlineData(3, "一键调试出错")]          // device count left empty: the run throws, and the window reports why
+    [InlineData(6, "无法创建设备控制单元")]  // control unit order number left empty: the run stops at that message
     public void ListCellLeftEmptyEndsTheRunWithItsMessage(int row, string message)
     {
         Support.WorkFolder();

@@ -568,6 +568,7 @@ public void S120_OnButtonCommissioning()
                 }
 
                 g120.deviceDrive = CreateNewDevice(mtcutmp, g120.PMMLFB, g120.deviceName, g120.CUType);
+                if (g120.deviceDrive == null) return; // CreateNewDevice has shown why
 
                 subnet = CreateDriveDeviceNetworkAtrribute(g120.deviceDrive, g120.IPAddress, g120.subNet);
 
