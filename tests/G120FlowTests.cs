@@ -168,4 +168,23 @@ public class G120FlowTests
             Assert.StartsWith(message, user.Seen.Last());
         }
     }
+
+    [Fact]
+    public void ListSavedInAnotherFormatIsRefusedAndLeftFreeToSaveAgain()
+    {
+        string list = Path.Combine(Support.WorkFolder(), "G120_Device_List.xlsx");
+        using (var user = new User())
+        using (var window = new Window())
+        {
+            window.Load += (s, e) =>
+            {
+                var book = new NPOI.HSSF.UserModel.HSSFWorkbook(); // an .xls workbook under the .xlsx name
+                book.CreateSheet("Sheet1");
+                using (var f = File.Create(list)) book.Write(f);
+            };
+            Run(window);
+            Assert.StartsWith("配置表为空", user.Seen.Last());
+            File.WriteAllText(list, ""); // the user saves the list again
+        }
+    }
 }

@@ -339,7 +339,7 @@ public void S120_OnButtonCommissioning()
             System.Data.DataTable dt = ReadAnySheetofExcelFile(pathdevicelist, 0);
             System.Data.DataTable dtsimogear = null;
 
-            if (dt.Rows.Count== 0)
+            if (dt == null || dt.Rows.Count== 0)
             {
                 MessageBox.Show("配置表为空，请将软件安装路径下的驱动配置表G120_Device_List.xlsx复制到C:\\Siemens Drive文件夹，按照实际设备填写配置表，并重新开始一键调试。", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 return;
@@ -832,12 +832,13 @@ public void S120_OnButtonCommissioning()
             IWorkbook wk = null;
             ISheet isheet;
             System.Data.DataTable dt = null;
+            System.IO.FileStream fileStream = null;
             try
             {
                 System.IO.FileInfo fileinfo = new System.IO.FileInfo(filePath);
                 if (fileinfo.Exists)
                 {
-                    System.IO.FileStream fileStream = fileinfo.OpenRead();
+                    fileStream = fileinfo.OpenRead();
                     switch (fileinfo.Extension)
                     {
                         case ".xls":
@@ -904,6 +905,8 @@ public void S120_OnButtonCommissioning()
             }
             finally
             {
+                // A workbook that cannot be read throws before fileStream.Close above; it is closed here.
+                fileStream?.Close();
                 if (dt != null)
                     dt.Dispose();
                 wk = null;
