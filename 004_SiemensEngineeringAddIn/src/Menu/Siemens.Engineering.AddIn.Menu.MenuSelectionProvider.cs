@@ -26,6 +26,7 @@ namespace Siemens.Engineering.AddIn.Menu
             // The selection is stored by reference and not copied, so each call to GetSelection
             // enumerates the same source again.
             this.m_InnerEnumerable = innerEnumerable;
+            this.m_SelectedObjectCount = innerEnumerable.Count();
         }
 
         /// <summary>Not to be used.</summary>
