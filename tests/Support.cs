@@ -117,6 +117,9 @@ sealed class Drive : IDisposable
         return null;
     }
 
+    /// <summary>Stops the drive and keeps its port, as a drive that is switched off: nothing answers any more.</summary>
+    public void Silence() { sim.Kill(); sim.WaitForExit(); }
+
     public void Dispose()
     {
         foreach (var p in new[] { sim, socat }) if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(); }

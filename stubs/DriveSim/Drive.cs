@@ -19,7 +19,7 @@ namespace DriveSim
 
     class Drive
     {
-        public const int Ok = 0, NoParam = 1, BadIndex = 2, NotArray = 3;
+        public const int Ok = 0, NoParam = 1, BadIndex = 2, NotArray = 3, Deactivated = 4;
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         readonly SortedDictionary<int, ParamDef> defs = new SortedDictionary<int, ParamDef>();
         readonly Dictionary<Tuple<int, int, int>, uint> values = new Dictionary<Tuple<int, int, int>, uint>();
@@ -85,6 +85,7 @@ namespace DriveSim
         public int Check(int no, int idx, out ParamDef d)
         {
             if (!defs.TryGetValue(no, out d)) return NoParam;
+            if (d.Type == "OFF") return Deactivated;
             if (d.Count == 0) return idx == 0 ? Ok : NotArray;
             return idx < d.Count ? Ok : BadIndex;
         }

@@ -103,7 +103,7 @@ namespace DriveSim
             {
                 replyAk = 7;
                 for (int i = 7; i < 3 + 2 * pkw; i++) rep[i] = 0;
-                rep[8] = (byte)(result == Drive.NoParam ? 0 : result == Drive.BadIndex ? 3 : 4);
+                rep[8] = (byte)(result == Drive.NoParam ? 0 : result == Drive.BadIndex ? 3 : result == Drive.Deactivated ? 101 : 4);
             }
             rep[3] = (byte)(replyAk << 4 | (req[3] & 0x0F));
             for (int i = 0; i < rep.Length - 1; i++) rep[rep.Length - 1] ^= rep[i];
