@@ -92,6 +92,27 @@ public class SerialJobsTests
             Backup(drive, "V20 parameter backup.xlsx"));
     }
 
+    /// <summary>An upload that can't begin says why and leaves the drive at 9600 and the backup as they were.</summary>
+    [Theory]
+    [InlineData("port", "错误44：串口打开失败！")]
+    [InlineData("drive", "通讯建立失败，请检查数据电缆以及串口设置")]
+    [InlineData("list", "数据绑定 Excel 失败！")]
+    public void V20UploadThatCannotBeginSaysWhyAndWritesNothing(string missing, string says)
+    {
+        string backup = Path.Combine(Deploy("V20 parameter backup.xlsx"), "V20 parameter backup.xlsx");
+        byte[] before = File.ReadAllBytes(backup);
+        if (missing == "list") File.Delete(Path.Combine(Directory.GetParent(Environment.CurrentDirectory).FullName, "V20 parameter list-202005_V3.97Cn.xlsx"));
+        using (var user = new User())
+        using (var sim = new Drive(Drive.V20))
+        {
+            if (missing == "drive") sim.Silence();
+            Run(() => new V20_Upload_cn().Upload_cn(missing == "port" ? "/dev/ttyUSB-none" : sim.Port));
+            Assert.StartsWith(says, user.Seen.Last());
+            Assert.Equal("6", sim.Get("p2010"));
+        }
+        Assert.Equal(before, File.ReadAllBytes(backup));
+    }
+
     [Fact]
     public void UploadWithoutDriveSaysCommunicationFailedAndWritesNothing()
     {

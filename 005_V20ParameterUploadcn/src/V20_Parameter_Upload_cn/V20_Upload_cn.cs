@@ -54,6 +54,17 @@ namespace V20_Parameter_Upload_cn
             path = System.IO.Path.Combine(dir.FullName, fileName);
 
             para.Clear();
+            // The list is read before the drive is touched. When it can't be read,
+            // ReadSheet1ofExcel has shown why and nothing is changed.
+            DataTable tableSource;
+            try
+            {
+                tableSource = ReadSheet1ofExcel(path);
+            }
+            catch
+            {
+                return;
+            }
             sp1.PortName = port_name;
 
             // These are the line settings the drive is expected to be on at the start. The same
@@ -74,6 +85,7 @@ namespace V20_Parameter_Upload_cn
             catch
             {
                 MessageBox.Show("错误44：串口打开失败！");
+                return;
             }
             string USSCmd001;
             // This uses the layout gen_cmd builds: mode 1, id 00A, index 00, step 00. It reads
@@ -147,12 +159,14 @@ namespace V20_Parameter_Upload_cn
                         }
                         else
                         {
+                            sp1.Close();
                             MessageBox.Show("通讯建立失败，请检查数据电缆以及串口设置");
                             return;
                         }
                     }
                     else
                     {
+                        sp1.Close();
                         MessageBox.Show("通讯建立失败，请检查数据电缆以及串口设置");
                         return;
                     }
@@ -160,15 +174,18 @@ namespace V20_Parameter_Upload_cn
                 }
                 else
                 {
+                    sp1.Close();
                     MessageBox.Show("请设置参数P10=0后重试");
                     return;
                 }
 
             }
-
-            // The list is read only after the link is confirmed. When the first two replies are
-            // null, that check is skipped and the upload still runs at 9600.
-            DataTable tableSource = ReadSheet1ofExcel(path);
+            else
+            {
+                sp1.Close();
+                MessageBox.Show("通讯建立失败，请检查数据电缆以及串口设置");
+                return;
+            }
 
             // The backup workbook must already exist at this fixed path. It is opened and
             // overwritten, never created.
