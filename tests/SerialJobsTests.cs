@@ -113,6 +113,25 @@ public class SerialJobsTests
         Assert.Equal(before, File.ReadAllBytes(backup));
     }
 
+    const string Failed = "=错误002：参数上传出错";
+
+    /// <summary>A parameter that the drive refuses, or each one after the drive stops answering, gets a row that says so.</summary>
+    [Theory]
+    [InlineData(false, "上传结束", "p300=0 p304=400 p840=0000 r899=0031Hex p1082[0]" + Failed + " p2020=6 r2114[0]=0 r2114[1]=0 r2124[0]=0 r2124[1]=0")]
+    [InlineData(true, "P2010修改失败，请手动恢复", "p300[0]" + Failed + " p304[0]" + Failed + " p840[0]" + Failed + " r899[0]" + Failed
+        + " p1082[0]" + Failed + " p2020[0]" + Failed + " r2114[0]" + Failed + " r2124[0]" + Failed)]
+    public void V20UploadWritesARowForAParameterThatItCannotRead(bool stop, string done, string rows)
+    {
+        string drive = Deploy("V20 parameter backup.xlsx");
+        using (var sim = new Drive(Drive.V20 + "p1082 OFF 0 0"))
+        using (var user = new User(t => { if (stop && t.StartsWith("通讯建立成功")) sim.Silence(); return DialogResult.OK; }))
+        {
+            Run(() => new V20_Upload_cn().Upload_cn(sim.Port));
+            Assert.Equal(done, user.Seen.Last());
+        }
+        Assert.Equal(rows, Backup(drive, "V20 parameter backup.xlsx"));
+    }
+
     [Fact]
     public void UploadWithoutDriveSaysCommunicationFailedAndWritesNothing()
     {

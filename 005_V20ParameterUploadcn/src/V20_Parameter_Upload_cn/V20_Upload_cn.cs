@@ -312,8 +312,11 @@ namespace V20_Parameter_Upload_cn
             {
                 // Count / 2 - 1 drops the final index, which is the one that ended the loop.
                 // Example: indexes 0 and 1 answer and index 2 ends the loop. That gives 6 parts
-                // and 6 / 2 - 1 = 2 rows, taken from parts 1 and 3.
-                for (int k = 0; k < (para[i].cmd_parts.Count / 2 - 1); k++)
+                // and 6 / 2 - 1 = 2 rows, taken from parts 1 and 3. A final index that holds an
+                // upload error (ret -1 or 4) is kept as a row.
+                int ret = para[i].cmd_parts[para[i].cmd_parts.Count - 1].ret;
+                int rows = para[i].cmd_parts.Count / 2 - (ret == -1 || ret == 4 ? 0 : 1);
+                for (int k = 0; k < rows; k++)
                 {
                     sheet.Cells[j + k + 2, 1] = para[i].cmd_parts[2 * k + 1].para_numberWithStep;
                     sheet.Cells[j + k + 2, 2] = para[i].desc;
@@ -321,7 +324,7 @@ namespace V20_Parameter_Upload_cn
                     sheet.Cells[j + k + 2, 4] = para[i].chg_state;
                     sheet.Cells[j + k + 2, 5] = para[i].cmd_parts[2 * k + 1].param_value;
                 }
-                j = j + Convert.ToUInt32(para[i].cmd_parts.Count / 2 - 1);
+                j = j + Convert.ToUInt32(rows);
             }
             wbook.Save();
             // Excel is closed, quit and released, and a collection is forced. Without this a
@@ -1005,15 +1008,16 @@ namespace V20_Parameter_Upload_cn
         }
 
         /// <summary>
-        /// Returns -1 for a short reply, 1, 2 or 3 for error codes 00, 03 or 04, 4 for an error
-        /// reply whose id, index or step does not match, and 0 with the value in ret otherwise.
+        /// Returns -1 for a missing or short reply or another error code, 1, 2 or 3 for error codes
+        /// 00, 03 or 04, 4 for an error reply whose id, index or step does not match, and 0 with the
+        /// value in ret otherwise.
         /// </summary>
         public int resolve_resp(CmdPartition part, ref string ret)
         {
             //要解析返回的字符串，因为返回的时候报文是直接出来的，没有继续写的部分了
 
 
-            if (part.resp.Length < 14 + part.append.Length)
+            if (part.resp == null || part.resp.Length < 14 + part.append.Length)
             {   //如果返回的报文不足长度，没加上append部分，
                 return -1;
             }
@@ -1046,6 +1050,7 @@ namespace V20_Parameter_Upload_cn
                     {
                         return 3;
                     }
+                    return -1;
                 }
                 else
                 {
