@@ -179,4 +179,15 @@ public class SerialJobsTests
             Assert.Equal(state, Holds(sim, Names(state)));
         }
     }
+
+    [Fact]
+    public void TuningWithoutTheDeviceListSaysSoAndEnds()
+    {
+        Support.WorkFolder(); // nothing deployed
+        using (var user = new User())
+        {
+            Run(() => new Onebuttontuing().OneButtonTuning("/dev/ttyUSB17"));
+            Assert.StartsWith("Data binding execl failed!", user.Seen.Last());
+        }
+    }
 }

@@ -104,6 +104,7 @@ namespace G120XA_Onebuttontuning
             // Only the third column (index 2) of the first 14 data rows is used. The sheet must
             // have at least 14 rows, or dt.Rows[i] throws.
             DataTable dt = ReadSheet1ofExcel(excelFile);//读取型号表中的参数
+            if (dt == null) return; // the reader has shown why
 
             //初始化14个参数值
             for (int i = 0; i < 14; i++)
@@ -695,6 +696,7 @@ namespace G120XA_Onebuttontuning
         public DataTable ReadSheet1ofExcel(string filePath)
         {
             DataSet ds = null;
+            OleDbConnection conn = null;
             try
             {
                 string strCon = null;
@@ -702,7 +704,7 @@ namespace G120XA_Onebuttontuning
                 // the second spreadsheet row.
                 strCon = string.Format("Provider=Microsoft.ACE.OLEDB.12.0;" + "Data Source={0};" + "Extended Properties=Excel 12.0", filePath);
 
-                OleDbConnection conn = new OleDbConnection(strCon);
+                conn = new OleDbConnection(strCon);
                 conn.Open();
                 string strCom = "select * from [sheet1$]";
 
@@ -711,7 +713,6 @@ namespace G120XA_Onebuttontuning
                 myCommand = new OleDbDataAdapter(strCom, conn);
                 ds = new DataSet();
                 myCommand.Fill(ds, "sheet1");
-                conn.Close();
             }
             catch (Exception err)
             {
@@ -719,7 +720,12 @@ namespace G120XA_Onebuttontuning
                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
             }
-            return ds.Tables["sheet1"];
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
+            // After a failure, shown above, the result is null.
+            return ds == null ? null : ds.Tables["sheet1"];
         }
 
         //发送数据
@@ -991,6 +997,7 @@ namespace G120XA_Onebuttontuning
             string strOptimize2 = "CD";
             string dd = "123";
             DataTable dt = ReadSheet1ofExcel("C:\\Siemens Drive\\G120XA_Device_List.xlsx");//读取型号表中的参数
+            if (dt == null) return optimize; // the reader has shown why
             // Must be compared with the same "20" text the measurement branch uses, so both agree
             // on whether the second measurement ran.
             string TemperaturOriginal = dt.Rows[13][2].ToString();

@@ -60,6 +60,7 @@ namespace G120XA_Onebuttontuning
             string[] parametervaluehex = new string[500];
             float[] parameternumber = new float[500];
             DataTable parameterset = ReadSheet1ofExcel(path);
+            if (parameterset == null) { sp1.Close(); return; } // the reader has shown why
             
             int lengthtosend = 18;
 
@@ -1610,6 +1611,7 @@ namespace G120XA_Onebuttontuning
             // first sheet row becomes the column names, so Rows[0] is the second line of the sheet
             // and column 1 is its second column.
             DataSet ds = null;
+            OleDbConnection conn = null;
             try
             {
                 string strConn = null;
@@ -1619,7 +1621,7 @@ namespace G120XA_Onebuttontuning
                 strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
 
 
-                OleDbConnection conn = new OleDbConnection(strConn);
+                conn = new OleDbConnection(strConn);
                 conn.Open();
 
                 string strExcel = "select * from [sheet1$]";
@@ -1628,15 +1630,17 @@ namespace G120XA_Onebuttontuning
                 myCommand = new OleDbDataAdapter(strExcel, conn);
                 ds = new DataSet();
                 myCommand.Fill(ds, "sheet1");
-                conn.Close();
             }
             catch (Exception ex)
             {
                 MessageBox.Show("Data binding execl failed! Reason:" + ex.Message, "Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            // After a failure ds is still null, so this line throws NullReferenceException once
-            // the message is closed.
-            return ds.Tables["sheet1"];
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
+            // After a failure, shown above, the result is null.
+            return ds == null ? null : ds.Tables["sheet1"];
         }
 
         /// <summary>
@@ -1963,6 +1967,7 @@ namespace G120XA_Onebuttontuning
 
             //check the motor cable length
             DataTable motorinformation = ReadSheet1ofExcel(path);
+            if (motorinformation == null) return isnotOK; // the reader has shown why
             // Row 7 is read again from the file rather than taken from parametervalueint, so it
             // reflects the sheet as it is at this moment. It is compared as raw text, so "20.0" or
             // " 20" does not match "20".
