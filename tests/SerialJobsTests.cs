@@ -173,10 +173,14 @@ public class SerialJobsTests
         using (var user = new User(t => t.Contains("identif") ? DialogResult.Cancel : DialogResult.OK))
         using (var sim = new Drive())
         {
+            var watch = Stopwatch.StartNew();
             Run(() => new Onebuttontuing().OneButtonTuning(sim.Port));
             Assert.Equal("Macro parameter setting failed,motor parameters setting are completed.", user.Seen.Last());
             string state = MotorData + " r3925=0 p15=0 p1082=1500 p971=1";
             Assert.Equal(state, Holds(sim, Names(state)));
+            // Each write is confirmed by the reply to its own send (about 5 s of waits in all), not after
+            // the replies that every earlier step left unread (another 7 s of waits).
+            Assert.InRange(watch.Elapsed.TotalSeconds, 0, 9);
         }
     }
 

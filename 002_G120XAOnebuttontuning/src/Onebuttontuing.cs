@@ -156,7 +156,8 @@ namespace G120XA_Onebuttontuning
             // is the format spWrite and the reply parsers expect.
             result[98] = String.Join(" ", Regex.Matches((result[98]), "..").Cast<Match>().ToList());//转换为空格模式
             sp1.Write(spWrite(result[98]), 0, 20);
-            // Only proves that some 20-byte reply arrived. Its content is not checked.
+            // DataOK reads the reply to this send. It only proves that some 20-byte reply arrived;
+            // its content is not checked.
             resultDataok = DataOK(result, sendback);
             if (!resultDataok)
             {
@@ -183,8 +184,8 @@ namespace G120XA_Onebuttontuning
             result[0] = String.Join(" ", Regex.Matches((result[0]), "..").Cast<Match>().ToList());//转换为空格模式
             sp1.Write(spWrite(result[0]), 0, 20);
             bool compareResult;
-            // Compare resends result[compare] itself and only confirms the echo. The write on the
-            // line above is an extra send.
+            // Compare reads the reply to the write on the line above and confirms the echo; it
+            // sends result[compare] again only when that reply does not confirm it.
             compareResult = Compare(result, sendback); //逐个比较 是否一致
             if (!compareResult)
             {
@@ -819,6 +820,7 @@ namespace G120XA_Onebuttontuning
                 if (result[compare] != null)
                 {
 
+                    if (looptime > 0) // the caller has made the first send
                     sp1.Write(spWrite(result[compare]), 0, 20);
                     Thread.Sleep(100);
                     sendback[compare] = spRead(rectemp);
@@ -1125,10 +1127,8 @@ namespace G120XA_Onebuttontuning
         {
             bool dataOK = false;
 
-            //全0发送一次
-
-            sp1.Write(spWrite(result[98]), 0, 20);
-            // The one-second wait lets the full reply arrive before the read.
+            // The caller has sent result[98]; the one-second wait lets the full reply arrive before
+            // the read.
             Thread.Sleep(1000);
 
             sendback[98] = spRead(rectemp);

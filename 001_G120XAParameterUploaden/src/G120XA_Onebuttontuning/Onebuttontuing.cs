@@ -128,8 +128,7 @@ namespace G120XA_Onebuttontuning
                 bool dataok = false;
                 string DATA2 = "021202100A0000000000000400000000000000";
                 result[199] = string.Join(" ", Regex.Matches(DATA2, "..").Cast<Match>().ToList());    // Match the data every two yes and put them in the variable "result"
-                // This frame is sent once here and again inside DataOK, so the drive receives it
-                // twice before any reply is read.
+                // DataOK reads the reply to this send.
                 sp1.Write(spWrite(result[199]), 0, 20);
 
                 dataok = DataOK(result, sendback);
@@ -158,8 +157,8 @@ namespace G120XA_Onebuttontuning
 
                     string DATA0 = "021202200A0000000100000400000000000000";    // P10=1
                     result[0] = string.Join(" ", Regex.Matches(DATA0, "..").Cast<Match>().ToList());    // Match the data every two yes and put them in the variable "result"
-                    // Compare sends the same frame again before reading, so each confirmed write
-                    // reaches the drive at least twice.
+                    // Compare reads the reply to this send, and sends the frame again only when
+                    // that reply does not confirm it.
                     sp1.Write(spWrite(result[0]), 0, 20);
                     bool compareOK = Compare(result, sendback, 0);
                     // From here on each write sits in the else of the previous one. A failed
@@ -623,9 +622,8 @@ namespace G120XA_Onebuttontuning
                                                                     result[23] = string.Join(" ", Regex.Matches(Data44, "..").Cast<Match>().ToList());
                                                                     sp1.Write(spWrite(result[23]), 0, 20);
 
-                                                                    // The 5 s pause sits between the first send and
-                                                                    // Compare, which sends the same frame again before
-                                                                    // reading the reply.
+                                                                    // The 5 s pause sits between the send and
+                                                                    // Compare, which then reads the reply.
                                                                     Thread.Sleep(5000);
                                                                     bool compare11 = Compare(result, sendback, 23);
                                                                     if (compare11 == false)
@@ -740,7 +738,7 @@ namespace G120XA_Onebuttontuning
                                                                     {
                                                                         // Fixed value bytes, not built from MacriNumber as
                                                                         // in the standard branch. The 3 s pause below again
-                                                                        // falls between the first send and Compare's resend.
+                                                                        // falls between the send and Compare's read.
                                                                         string DATA45123 = "021202300F00000000002904000000000000000";//Set P15 to 200
                                                                         result[33] = string.Join(" ", Regex.Matches(DATA45123, "..").Cast<Match>().ToList());
                                                                         sp1.Write(spWrite(result[33]), 0, 20);
@@ -1716,8 +1714,9 @@ namespace G120XA_Onebuttontuning
 
 
         /// <summary>
-        /// Confirms one write. It sends the frame held in result[CompareNumber] again, reads the
-        /// reply into sendback at the same index and checks it against the request. Returns false
+        /// Confirms one write. It reads the reply to the frame held in result[CompareNumber], which
+        /// the caller has sent, into sendback at the same index and checks it against the request;
+        /// each further round sends the frame again and reads its reply. Returns false
         /// after 100 attempts without a match.
         /// </summary>
         private bool Compare(string[] receviedata, string[] senddata, int CompareNumber)
@@ -1737,6 +1736,7 @@ namespace G120XA_Onebuttontuning
                 // is sent, num never grows and the loop has no way to end.
                 if (result[compare] != null)
                 {
+                    if (num > 0) // the caller has made the first send
                     sp1.Write(spWrite(result[compare]), 0, 20);
 
                     Thread.Sleep(100);  //Bug track ,must be 100ms   C°
@@ -1769,8 +1769,9 @@ namespace G120XA_Onebuttontuning
 
                     // Both flags stay true once set and are never reset inside the loop, so over
                     // several retries the two checks can be met by different replies. Each round
-                    // sends the frame again, waits 100 ms and then blocks in spRead until a reply
-                    // arrives. After 100 rounds the method gives up and returns false.
+                    // after the first sends the frame again; every round waits 100 ms and then
+                    // blocks in spRead until a reply arrives. After 100 rounds the method gives up
+                    // and returns false.
                     finish = isrecocerrect1 & isrecocerrect2;
 
                     num++;
@@ -2109,9 +2110,7 @@ namespace G120XA_Onebuttontuning
 
             bool isok = false;
 
-            // result[199] must already hold the test frame. It is sent again here, followed by a 1
-            // s wait before reading.
-            sp1.Write(spWrite(result[199]), 0, 20);
+            // The caller has sent the test frame in result[199]; its reply is read after a 1 s wait.
             Thread.Sleep(1000);
             sendback[199] = spRead(rectemp);
 
