@@ -194,4 +194,16 @@ public class SerialJobsTests
             Assert.StartsWith("Data binding execl failed!", user.Seen.Last());
         }
     }
+
+    [Fact]
+    public void TuningStopsBeforeIdentificationWhenTheDriveFaultsMeanwhile()
+    {
+        Deploy("G120XA_Device_List.xlsm");
+        using (var sim = new Drive())
+        using (var user = new User(t => { if (t.Contains("identified automatically")) sim.Set("r2139", "8"); return DialogResult.OK; }))
+        {
+            Run(() => new Onebuttontuing().OneButtonTuning(sim.Port), 240);
+            Assert.Equal("Please reset the fault!", user.Seen.Last());
+        }
+    }
 }

@@ -120,6 +120,13 @@ sealed class Drive : IDisposable
     /// <summary>Stops the drive and keeps its port, as a drive that is switched off: nothing answers any more.</summary>
     public void Silence() { sim.Kill(); sim.WaitForExit(); }
 
+    /// <summary>Changes a value in the running drive, as the drive itself does, e.g. Set("r2139", "8") for a fault.</summary>
+    public void Set(string name, string value)
+    {
+        sim.StandardInput.WriteLine("set " + name + " " + value);
+        while (!sim.StandardOutput.ReadLine().StartsWith("ok")) { } // its answer, after other lines the drive may print
+    }
+
     public void Dispose()
     {
         foreach (var p in new[] { sim, socat }) if (p != null && !p.HasExited) { p.Kill(); p.WaitForExit(); }

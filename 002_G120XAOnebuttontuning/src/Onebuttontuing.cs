@@ -362,8 +362,9 @@ namespace G120XA_Onebuttontuning
                 return;
             }
 
-            // fau1 is not re-read before this point, so it keeps the value from the first fault
-            // check.
+            // fau1 is read again before each later check, so a fault that came meanwhile stops the
+            // run.
+            fau1 = NoFault();
             while (fau1)
             {
                 fau1 = NoFault();
@@ -410,6 +411,7 @@ namespace G120XA_Onebuttontuning
                     return;
                 }
 
+                fau1 = NoFault();
                 while (fau1)
                 {
                     fau1 = NoFault();
@@ -489,6 +491,7 @@ namespace G120XA_Onebuttontuning
                         MessageBox.Show("参数P1960写入失败");
                         return;
                     }
+                    fau1 = NoFault();
                     while (fau1)
                     {
                         fau1 = NoFault();

@@ -412,6 +412,7 @@ namespace G120XA_Onebuttontuning
                                                                         }
 
 
+                                                                        nofault = NoFault();
                                                                         while (nofault == true)
                                                                         {
                                                                             nofault = NoFault();
@@ -501,6 +502,7 @@ namespace G120XA_Onebuttontuning
                                                                             }
 
 
+                                                                            nofault = NoFault();
                                                                             while (nofault == true)
                                                                             {
                                                                                 nofault = NoFault();
