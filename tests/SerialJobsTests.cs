@@ -206,4 +206,20 @@ public class SerialJobsTests
             Assert.Equal("Please reset the fault!", user.Seen.Last());
         }
     }
+
+    // A status word that the drive answers with an error: an unreadable fault word stops the run before
+    // any write, as a fault does.
+    [Theory]
+    [InlineData("r2139", "Please reset fault!")]
+    public void TuningWithAStatusWordThatTheDriveCannotReadEnds(string word, string last)
+    {
+        Deploy("G120XA_Device_List.xlsm");
+        using (var user = new User())
+        using (var sim = new Drive(word + " U16 -1 0")) // count -1: no index is valid, so each read answers an error
+        {
+            Run(() => new Onebuttontuing().OneButtonTuning(sim.Port), 240);
+            Assert.True(user.Saw("Please check the status of the device"));
+            Assert.Equal(last, user.Seen.Last());
+        }
+    }
 }

@@ -925,8 +925,8 @@ namespace G120XA_Onebuttontuning
 
         }
         /// <summary>
-        /// Returns true when a fault is present, despite the name. The fault state is the low digit
-        /// of reply byte 8; 8..E count as a fault.
+        /// Returns true when a fault is present or cannot be read, despite the name. The fault state
+        /// is the low digit of reply byte 8; 8..E count as a fault.
         /// </summary>
         private bool NoFault()
         {
@@ -964,11 +964,11 @@ namespace G120XA_Onebuttontuning
 
                 compareresult = compareidx & compareuIDupdate;
                 looptime++;
-                // After 100 failed reads it reports no fault (false), so the caller goes on.
+                // After 100 failed reads it reports a fault (true), so the caller stops.
                 if (looptime >= 100)
                 {
                     MessageBox.Show("请检查装置状态");
-                    return Fault;
+                    return true;
                 }
 
 

@@ -145,8 +145,8 @@ namespace G120XA_Onebuttontuning
 
                     bool nofault = NoFault();
                     // Runs at most once: a reported fault closes the port and ends the method
-                    // before any parameter is written. If the drive never answers validly, NoFault
-                    // returns false, so that case continues into the writes.
+                    // before any parameter is written. A drive that never answers validly counts
+                    // as faulted.
                     while (nofault == true)
                     {
                         nofault = NoFault();
@@ -1871,8 +1871,8 @@ namespace G120XA_Onebuttontuning
         //Check whether the inverter is fault.
         private bool NoFault()
         {
-            // Returns true when the drive's status character shows a fault, false otherwise,
-            // despite the method's name. Polls a fixed read frame until a reply has 1–3 as the
+            // Returns true when the drive's status character shows a fault or cannot be read,
+            // false otherwise, despite the method's name. Polls a fixed read frame until a reply has 1–3 as the
             // high nibble of byte 3 and echoes the request's characters 10–13.
             bool isnotOK = false;
             int num = 0;
@@ -1919,15 +1919,14 @@ namespace G120XA_Onebuttontuning
                 if (num >= 100)
                 {
                     MessageBox.Show("Please check the status of the device");
-                    return isnotOK;
+                    return true;
 
                 }
 
             }
             // Character 25 is the low nibble of byte 8. Any of 8 to E makes the method return
             // true, and every caller treats true as an active fault. When 100 polls bring no valid
-            // reply, the method returns false after its message, so callers carry on as if no
-            // fault were present.
+            // reply, the method returns true after its message, so callers stop as on a fault.
             string res = M60771.Substring(25, 1);
 
             if (b.Contains(res))
