@@ -208,9 +208,10 @@ public class SerialJobsTests
     }
 
     // A status word that the drive answers with an error: an unreadable fault word stops the run before
-    // any write, as a fault does.
+    // any write, as a fault does; the wait for identification ends after 100 polls and the run goes on.
     [Theory]
     [InlineData("r2139", "Please reset fault!")]
+    [InlineData("r899", "Parameter have been set ")]
     public void TuningWithAStatusWordThatTheDriveCannotReadEnds(string word, string last)
     {
         Deploy("G120XA_Device_List.xlsm");

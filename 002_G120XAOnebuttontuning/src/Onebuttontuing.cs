@@ -881,9 +881,8 @@ namespace G120XA_Onebuttontuning
             // The 18-byte buffer is passed to spRead but not used there.
             byte[] readydata = new byte[18];
             string sendbackready = null;
-            // There is no exit on the try count inside the loop. The check after the loop is
-            // reached only after success, so a silent drive keeps the loop running.
-            while (!compareresult2)
+            // Gives up after 100 tries; the check after the loop then shows its message.
+            while (!compareresult2 && readytime < 100)
             {
                 string sendready = "02120213830000000000000400000000000000";
                 string senddataready = String.Join(" ", Regex.Matches((sendready), "..").Cast<Match>().ToList());//转换为空格模式

@@ -436,7 +436,7 @@ namespace G120XA_Onebuttontuning
                                                                         // Polling DeviceStatus
                                                                         bool r2 = false;
                                                                         r2 = Deviceready();
-                                                                        // Deviceready has no poll limit, so this can wait
+                                                                        // This loop has no limit, so it can wait
                                                                         // for as long as the status stays in its set. The 20
                                                                         // s sleep follows regardless. Together with the 1 s
                                                                         // pause after the write above, this path blocks the
@@ -1802,9 +1802,8 @@ namespace G120XA_Onebuttontuning
             byte[] rectemp1 = new byte[18];
 
             string OP_M60771 = null;
-            // Repeats until one reply passes both checks. There is no cap on the number of polls
-            // inside this loop.
-            while (finish == false)
+            // Repeats until one reply passes both checks, for at most 100 polls.
+            while (finish == false && count < 100)
             {
                 string WritePar = "02120213830000000000000400000000000000";
 
@@ -1855,8 +1854,8 @@ namespace G120XA_Onebuttontuning
 
             }
 
-            // Reached only after a valid reply. When 100 or more polls were needed, the message is
-            // shown but the status result is still returned.
+            // After 100 polls the message is shown and the status result is still returned: false
+            // when no poll brought a valid reply, so callers stop polling.
             if (count >= 100)
             {
                 MessageBox.Show("Please check the status of the device");
