@@ -822,7 +822,8 @@ namespace G120XA_Onebuttontuning
                 // are allowed. Past index 99 this throws.
                 if (result[compare] != null)
                 {
-
+                    compareidx = false;
+                    compareuIDupdate = false;
                     if (looptime > 0) // the caller has made the first send
                     sp1.Write(spWrite(result[compare]), 0, 20);
                     Thread.Sleep(100);
@@ -884,6 +885,8 @@ namespace G120XA_Onebuttontuning
             // Gives up after 100 tries; the check after the loop then shows its message.
             while (!compareresult2 && readytime < 100)
             {
+                compareidx1 = false;
+                compareuIDupdate1 = false;
                 string sendready = "02120213830000000000000400000000000000";
                 string senddataready = String.Join(" ", Regex.Matches((sendready), "..").Cast<Match>().ToList());//转换为空格模式
                 sp1.Write(spWrite(senddataready), 0, 20);
@@ -942,6 +945,8 @@ namespace G120XA_Onebuttontuning
             string NewLPC = null;
             while (!compareresult)
             {
+                compareidx = false;
+                compareuIDupdate = false;
                 string sendNewLPC = "021202108B8000000000000400000000000000";
                 string senddataWaitLC = String.Join(" ", Regex.Matches((sendNewLPC), "..").Cast<Match>().ToList());//转换为空格模式
                 sp1.Write(spWrite(senddataWaitLC), 0, 20);
@@ -1008,6 +1013,8 @@ namespace G120XA_Onebuttontuning
             string NewLPC = null;
             while (!compareresult)
             {
+                compareidx = false;
+                compareuIDupdate = false;
                 string sendNewLPC = "02120217858000000000000400000000000000";
                 string senddataWaitLC = String.Join(" ", Regex.Matches((sendNewLPC), "..").Cast<Match>().ToList());//转换为空格模式
                 sp1.Write(spWrite(senddataWaitLC), 0, 20);
@@ -1075,12 +1082,14 @@ namespace G120XA_Onebuttontuning
             bool compareresult22 = false;
             byte[] readydata = new byte[20];
             string sendbackready = null;
-            // Once set to true, these flags never reset, so a match from any earlier try still
-            // counts.
+            // The flags are reset on each try, so one reply must meet all three checks.
             bool p10readytimeOK = false;
             string p10readytimeOKcode = "1F";
             while (!compareresult22)
             {
+                compareidx11 = false;
+                compareuIDupdate11 = false;
+                p10readytimeOK = false;
                 string sendready10 = "02120210020000000000000400000000000000";
                 string senddataready10 = String.Join(" ", Regex.Matches((sendready10), "..").Cast<Match>().ToList());//转换为空格模式
                 sp1.Write(spWrite(senddataready10), 0, 20);

@@ -1738,6 +1738,8 @@ namespace G120XA_Onebuttontuning
                 // is sent, num never grows and the loop has no way to end.
                 if (result[compare] != null)
                 {
+                    isrecocerrect1 = false;
+                    isrecocerrect2 = false;
                     if (num > 0) // the caller has made the first send
                     sp1.Write(spWrite(result[compare]), 0, 20);
 
@@ -1769,11 +1771,9 @@ namespace G120XA_Onebuttontuning
                         isrecocerrect2 = true;
                     }
 
-                    // Both flags stay true once set and are never reset inside the loop, so over
-                    // several retries the two checks can be met by different replies. Each round
-                    // after the first sends the frame again; every round waits 100 ms and then
-                    // blocks in spRead until a reply arrives. After 100 rounds the method gives up
-                    // and returns false.
+                    // Both checks must be met by the same reply. Each round after the first sends
+                    // the frame again; every round waits 100 ms and then blocks in spRead until a
+                    // reply arrives. After 100 rounds the method gives up and returns false.
                     finish = isrecocerrect1 & isrecocerrect2;
 
                     num++;
@@ -1805,6 +1805,8 @@ namespace G120XA_Onebuttontuning
             // Repeats until one reply passes both checks, for at most 100 polls.
             while (finish == false && count < 100)
             {
+                isrecival1 = false;
+                isrecival2 = false;
                 string WritePar = "02120213830000000000000400000000000000";
 
                 //Value Write
@@ -1888,6 +1890,8 @@ namespace G120XA_Onebuttontuning
             string M60771 = null;
             while (finish == false)
             {
+                isrecival1 = false;
+                isrecival2 = false;
                 string DATA = "021202108B8000000000000400000000000000";
                 r1131 = string.Join(" ", Regex.Matches(DATA, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(r1131), 0, 20);
@@ -1977,6 +1981,8 @@ namespace G120XA_Onebuttontuning
 
             while (finish == false)
             {
+                isrecival1 = false;
+                isrecival2 = false;
                 string DATA = "02120217858000000000000400000000000000"; //Read M60772 to identify wether automatic motor idenfication is successful.
                 string r1131 = string.Join(" ", Regex.Matches(DATA, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(r1131), 0, 20);
@@ -2047,6 +2053,9 @@ namespace G120XA_Onebuttontuning
 
             while (finish == false)
             {
+                isrecival1 = false;
+                isrecival2 = false;
+                issecond = false;
                 string WritePar = "02120210020000000000000400000000000000"; //P10 is 0,read-only
 
                 //Value Write
