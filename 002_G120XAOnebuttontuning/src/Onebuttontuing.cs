@@ -76,8 +76,9 @@ namespace G120XA_Onebuttontuning
             sp1.WriteTimeout = 3000;//发送数据超时时限
             sp1.ReadTimeout = 3000;//接收数据超时时限
             // Must be reset here because Compare relies on the cursor starting at slot 0 for each
-            // run.
+            // run, and on empty slots that this run has not filled.
             compare = 0;
+            Array.Clear(result, 0, result.Length);
             try
             {
                 // Closing first lets a second run reopen a port left open by an earlier run on the
@@ -195,9 +196,10 @@ namespace G120XA_Onebuttontuning
 
             //再写P300
             Int32 P300 = Convert.ToInt32(parametervalueint[0], 10);
-            // The integer is sent as four hex digits, for example 1 gives "0001". Values above
+            // The integer is sent as four upper-case hex digits, as the echo that Compare checks,
+            // for example 12 gives "000C". Values above
             // 0xFFFF would lengthen the frame and shift every later byte.
-            string P300hex = Convert.ToString(P300, 16).PadLeft(4, '0');
+            string P300hex = Convert.ToString(P300, 16).PadLeft(4, '0').ToUpper();
             // Unlike the float writes, this carries the raw integer in hex rather than IEEE-754
             // form.
             result[1] = "021202212C0000" + P300hex + "000004000000000000000";
@@ -304,11 +306,11 @@ namespace G120XA_Onebuttontuning
             
             bool resultp10ready;
             resultp10ready = false;
-            // Loops until P10ready returns true, with no limit here. P10ready gives up and returns
-            // false after 100 tries, so the loop keeps calling it and showing its message.
-            while (!resultp10ready)
+            // P10ready gives up after 100 tries with its message, and the run ends there.
+            resultp10ready = P10ready();
+            if (!resultp10ready)
             {
-                resultp10ready = P10ready();
+                return;
             }
 
             Thread.Sleep(1000);
@@ -1116,7 +1118,7 @@ namespace G120XA_Onebuttontuning
                 p10readytime++;
 
 
-                // Returns false after 100 tries. The caller's while loop then calls this again.
+                // Returns false after 100 tries, and the caller ends the run.
                 if (p10readytime >= 100)
                 {
                     MessageBox.Show("请检查装置状态,观察参数r002");
