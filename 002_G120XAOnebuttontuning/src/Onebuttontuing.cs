@@ -1163,7 +1163,8 @@ namespace G120XA_Onebuttontuning
 
         /// <summary>
         /// Reads one 20-byte reply and returns it as uppercase spaced hex, for example bytes 02 12
-        /// become "02 12 ...". It returns text even on timeout, showing the zero-filled buffer.
+        /// become "02 12 ...". It returns only when all 20 bytes have come, or ends the process when
+        /// the user cancels after a timeout.
         /// </summary>
         public string spRead(byte[] receive)
         {
@@ -1181,31 +1182,35 @@ namespace G120XA_Onebuttontuning
 
             byte[] temp = new byte[20];
 
-            try
+            int got = 0;
+            while (got < 20)
             {
-                // Read may return fewer than 20 bytes. The rest stay 0 and are parsed as if
-                // received.
-                sp1.Read(temp, 0, 20);
-
-            }
-            catch
-            {
-
-                //确认是？执行？否执行？
-                DialogResult dr = MessageBox.Show("检查数据线连接以及串口配置", "提示", System.Windows.Forms.MessageBoxButtons.OKCancel,
-    System.Windows.Forms.MessageBoxIcon.Question);
-
-                if (dr == System.Windows.Forms.DialogResult.OK)
+                try
                 {
-                }
-
-                else
-                {
-                    // Cancel ends the whole process at once, without closing the port.
-                    System.Environment.Exit(0);
+                    // Read may return fewer than 20 bytes; the loop reads on until all have come,
+                    // and OK after a timeout reads the rest.
+                    got += sp1.Read(temp, got, 20 - got);
 
                 }
+                catch
+                {
 
+                    //确认是？执行？否执行？
+                    DialogResult dr = MessageBox.Show("检查数据线连接以及串口配置", "提示", System.Windows.Forms.MessageBoxButtons.OKCancel,
+        System.Windows.Forms.MessageBoxIcon.Question);
+
+                    if (dr == System.Windows.Forms.DialogResult.OK)
+                    {
+                    }
+
+                    else
+                    {
+                        // Cancel ends the whole process at once, without closing the port.
+                        System.Environment.Exit(0);
+
+                    }
+
+                }
             }
            
 

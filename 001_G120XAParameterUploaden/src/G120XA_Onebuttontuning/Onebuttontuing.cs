@@ -2158,27 +2158,32 @@ namespace G120XA_Onebuttontuning
             while (true)
             {
 
-                try
+                int got = 0;
+                while (got < 2)
                 {
-                    // Reads the two header bytes. A read timeout of 3 s lands in the catch: OK
-                    // retries the read and Cancel ends the whole process.
-                    sp1.Read(receive1, 0, 2);
-                }
-                catch
-                {
-                    
-                    DialogResult dr = MessageBox.Show("Please check the serial port setting and the cable!", "Message", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
-                    if (dr == DialogResult.OK)
+                    try
                     {
+                        // Reads the two header bytes, which may come in pieces. A read timeout of
+                        // 3 s lands in the catch: OK retries the read and Cancel ends the whole
+                        // process.
+                        got += sp1.Read(receive1, got, 2 - got);
                     }
-                    else
+                    catch
                     {
-                        // Environment.Exit ends the process at once. The port is not closed and
-                        // nothing after this call runs.
-                        System.Environment.Exit(0);
-                    }
+
+                        DialogResult dr = MessageBox.Show("Please check the serial port setting and the cable!", "Message", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+                        if (dr == DialogResult.OK)
+                        {
+                        }
+                        else
+                        {
+                            // Environment.Exit ends the process at once. The port is not closed and
+                            // nothing after this call runs.
+                            System.Environment.Exit(0);
+                        }
 
 
+                    }
                 }
 
 
@@ -2195,22 +2200,27 @@ namespace G120XA_Onebuttontuning
                 {
                     byte[] receive2 = new byte[sp_length];
 
-                     try
-                     {
-                        sp1.Read(receive2, 0, sp_length);
-                     }
-                     catch
+                    got = 0;
+                    while (got < sp_length)
                     {
-                        DialogResult result = MessageBox.Show("Please check the serial port setting and the cable!", "Message", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
-                        if (result == DialogResult.OK)
+                         try
+                         {
+                            // The payload may come in pieces too; OK after a timeout reads the rest.
+                            got += sp1.Read(receive2, got, sp_length - got);
+                         }
+                         catch
                         {
-                        }
-                        else
-                        {
-                            System.Environment.Exit(0);
-                        }
-                        
-                     }
+                            DialogResult result = MessageBox.Show("Please check the serial port setting and the cable!", "Message", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
+                            if (result == DialogResult.OK)
+                            {
+                            }
+                            else
+                            {
+                                System.Environment.Exit(0);
+                            }
+
+                         }
+                    }
                     
 
                     for (int k = 0; k < sp_length; k++)
