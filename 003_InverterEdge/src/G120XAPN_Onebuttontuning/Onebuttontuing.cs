@@ -19,6 +19,7 @@ namespace G120XAPN_Onebuttontuning
         {
             // The serial version's reader of the same workbook.
             DataTable parameterset = new G120XA_Onebuttontuning.Onebuttontuing().ReadSheet1ofExcel(path);
+            if (parameterset == null) return; // the reader has shown why
             // Row 8 (the macro) decides how many rows are read, as in the serial version.
             int macro = Convert.ToInt32(parameterset.Rows[8][1].ToString());
             int lengthtosend = 18;
