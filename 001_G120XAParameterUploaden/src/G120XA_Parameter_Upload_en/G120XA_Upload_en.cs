@@ -118,12 +118,22 @@ namespace G120XA_Parameter_Upload_en
                 else
                 {
                     MessageBox.Show("Communication Failed，Please check the communication cable and serial port settings");
+                    // A drive that took the 38400 above goes back to 9600.
+                    BaudRate(9600);
+                    sp1.Close();
                     return;
                 }
 
                 // Columns are used by position: 0 number, 1 description, 2 data type, 3 modify
                 // condition, 4 converter type.
                 DataTable dt = ReadSheet1ofExcel(path);
+                // Null when the list cannot be read; ReadSheet1ofExcel has shown why.
+                if (dt == null)
+                {
+                    BaudRate(9600);
+                    sp1.Close();
+                    return;
+                }
 
 
                 // Workbooks.Open does not create files, so this workbook must already exist. Only
@@ -229,7 +239,7 @@ namespace G120XA_Parameter_Upload_en
                             read_cmd.cmd_parts[read_cmd.cmd_parts.Count - 1].para_numberWithStep = read_cmd.para_number + "[" + j.ToString() + "]";
                             j = 255;
                         }
-                        else
+                        else if (ret == 0)
                         {
                             // Status 0 means a value was decoded, so the walk moves on to the next
                             // index.
@@ -254,9 +264,15 @@ namespace G120XA_Parameter_Upload_en
 
                 for (int i = 0; i < para.Count; i++)
                 {
-                    // Two parts per step, and the final step that ended the walk is dropped.
+                    // Two parts per step, and the final step that ended the walk is dropped
+                    // unless it failed (status -1, or 4 after the retry), so its error gets a row.
                     // Example: indices 0 to 2 read, index 3 rejected, 8 parts, 8 / 2 - 1 = 3 rows.
-                    for (int j = 0; j < (para[i].cmd_parts.Count) / 2 - 1; j++)
+                    int rows = (para[i].cmd_parts.Count) / 2 - 1;
+                    if (para[i].cmd_parts[para[i].cmd_parts.Count - 1].ret == -1 || para[i].cmd_parts[para[i].cmd_parts.Count - 1].ret == 4)
+                    {
+                        rows++;
+                    }
+                    for (int j = 0; j < rows; j++)
                     {
                         execl_book_worksheet.Cells[excel_line + j + 2, 1] = para[i].cmd_parts[2 * j + 1].para_numberWithStep;
                         execl_book_worksheet.Cells[excel_line + j + 2, 2] = para[i].desc;
@@ -265,7 +281,7 @@ namespace G120XA_Parameter_Upload_en
                         execl_book_worksheet.Cells[excel_line + j + 2, 5] = para[i].cmd_parts[2 * j + 1].param_value;
                     }
                     // Advances by the same count the inner loop wrote.
-                    excel_line = excel_line + Convert.ToUInt32((para[i].cmd_parts.Count) / 2 - 1);
+                    excel_line = excel_line + Convert.ToUInt32(rows);
                 }
                 excel_book_workbooks.Save();
                 execl_book_worksheet = null;
@@ -377,6 +393,7 @@ namespace G120XA_Parameter_Upload_en
         public DataTable ReadSheet1ofExcel(string filePath)
         {
             DataSet ds = null;
+            OleDbConnection OleConn = null;
             try
             {
                 string strConn = null;
@@ -384,7 +401,7 @@ namespace G120XA_Parameter_Upload_en
                 // DataTable row 0 is the first data row.
                 strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";" + "Extended Properties=Excel 12.0";
 
-                OleDbConnection OleConn = new OleDbConnection(strConn);
+                OleConn = new OleDbConnection(strConn);
                 OleConn.Open();
                 // The source sheet must be named sheet1.
                 String sql = "select * from [sheet1$]";
@@ -393,15 +410,22 @@ namespace G120XA_Parameter_Upload_en
                 OleDaExcel = new OleDbDataAdapter(sql, OleConn);
                 ds = new DataSet();
                 OleDaExcel.Fill(ds, "sheet1");
-                OleConn.Close();
             }
             catch (System.Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Failed to get Excel data！failed reason：" + ex.Message, "message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
+            finally
+            {
+                if (OleConn != null)
+                {
+                    OleConn.Close();
+                }
+            }
            
 
-            return ds.Tables["sheet1"];
+            // Null when the sheet could not be read, after the message above.
+            return ds == null ? null : ds.Tables["sheet1"];
 
         }
 
@@ -514,7 +538,7 @@ namespace G120XA_Parameter_Upload_en
             // back with the next call.
             Thread.Sleep(50);//延时50ms，可根据底层单片机使用不同波特率的情况
             if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
-            sp1.ReceivedBytesThreshold = sp1.BytesToRead;
+            sp1.ReceivedBytesThreshold = Math.Max(1, sp1.BytesToRead);
             sp1.ReadTimeout = 3000;
             string result="";
             string recstr = "";
@@ -920,8 +944,8 @@ namespace G120XA_Parameter_Upload_en
         /// </summary>
         /// <param name="part"></param>
         /// <param name="ret"></param>
-        /// <returns>this part result,<0: send fail/0: success/1: invalid param  id/2: invalid param index
-        /// /3: success/4:inverter busy/5: command not supported/other: undefined</returns>
+        /// <returns>this part result,<0: send fail or other error code/0: success/1: invalid param  id/2: invalid param index
+        /// /3: success/4:reply to another request/5: command not supported/other: undefined</returns>
         public int resolve_resp(CmdPartition part, ref string ret)
         {
             // A reply needs 14 header characters plus the requested value width. Example: a 16-bit
@@ -947,8 +971,8 @@ namespace G120XA_Parameter_Upload_en
                 // status 4, and the caller retries.
                 if (id_str + index + step_str == part.param_id_str + part.index + part.step_str)
                 {
-                    // The error code is the second byte of the value field. Other codes with a
-                    // matching echo leave status 0, so the caller keeps stepping.
+                    // The error code is the second byte of the value field. Any other code with a
+                    // matching echo is a failed read, status -1.
                     des = part.resp.Substring(16, 2);
                     if (des == "00")
                     {
@@ -963,12 +987,21 @@ namespace G120XA_Parameter_Upload_en
                     {
                         status = 3; // inverter busy
                     }
+                    else
+                    {
+                        status = -1;
+                    }
                 }
                 else  //如果int类型用parameterNumber和index比较，开头   00023628是错误帧，INT参数以25开头，因此进入
                 {
                     status = 4;
 
                 }
+            }
+            else if (id_str + index + step_str != part.param_id_str + part.index + part.step_str)
+            {
+                // A value reply must echo the request as well; else it answers another one.
+                status = 4;
             }
             else //参数格式解析,参数认定为正确
             {
@@ -1050,7 +1083,8 @@ namespace G120XA_Parameter_Upload_en
                     ret =  "error:data processing error";
                 }
             }
-            // Any reply whose mode is not 7 returns 0, with the decoded value in ret.
+            // A reply whose mode is not 7 and that echoes the request returns 0, with the decoded
+            // value in ret.
             return status;
         }
     }

@@ -53,6 +53,11 @@ namespace G120XAPN_parameter_modify
                     return;
                 }
             }
+            if (parameterList == null)
+            {
+                // ReadSheet1ofExcel has shown why it read nothing.
+                return;
+            }
             DataRow row = parameterList.Rows.Cast<DataRow>().FirstOrDefault(r => r[0].ToString().Trim().Length > 1 && r[0].ToString().Trim().Substring(1) == number.ToString());
             if (row == null)
             {

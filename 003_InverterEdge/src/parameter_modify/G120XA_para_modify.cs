@@ -153,6 +153,11 @@ namespace parameter_modify
                     return;
                 }
             }
+            if (parameterList == null)
+            {
+                // ReadSheet1ofExcel has shown why it read nothing.
+                return;
+            }
             DataRow row = parameterList.Rows.Cast<DataRow>().FirstOrDefault(r => r[0].ToString().Trim().Length > 1 && int.TryParse(r[0].ToString().Trim().Substring(1), out int n) && n == number);
             if (row == null)
             {
