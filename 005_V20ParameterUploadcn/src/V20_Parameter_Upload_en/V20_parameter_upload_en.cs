@@ -91,7 +91,7 @@ namespace V20_Parameter_Upload_en
             catch
             {
                 MessageBox.Show("error44：Open serial port failed！");
-
+                return;
             }
             //脉冲频率及参数通道状态
             string data0000 = "020C00100A0000000004000000";            //0通道  p2031
@@ -118,8 +118,7 @@ namespace V20_Parameter_Upload_en
             return0001 = ussReceive();
 
             #region  更改通信速率
-            // If either first read got no reply, the baud switch is skipped and the upload runs at
-            // 9600 baud.
+            // If either first read got no reply, the upload stops before it writes anything.
             if ((return0001 != null) && (return0000 != null))//失败校验
             {   //如果是1模式则转换速率 [2:9600,3:19200,4:38400,5:57600,6:76800,7:93750,8:115200]
                 // Character 6 of a reply is the first hex digit of byte 3; the upload continues
@@ -169,12 +168,16 @@ namespace V20_Parameter_Upload_en
                         else
                         {
                             MessageBox.Show("Communication Failed，Please check the communication cable and serial port settings");
+                            BaudRate(9600);
+                            sp1.Close();
                             return;
                         }
                     }
                     else
                     {
                         MessageBox.Show("Communication Failed，Please check the communication cable and serial port settings");
+                        BaudRate(9600);
+                        sp1.Close();
                         return;
                     }
 
@@ -182,8 +185,15 @@ namespace V20_Parameter_Upload_en
                 else
                 {
                     MessageBox.Show("please set parameter P10 = 0, and then try again");
+                    sp1.Close();
                     return;
                 }
+            }
+            else
+            {
+                MessageBox.Show("Communication Failed，Please check the communication cable and serial port settings");
+                sp1.Close();
+                return;
             }
 
             #endregion
@@ -192,6 +202,13 @@ namespace V20_Parameter_Upload_en
             // Rows come from "sheet1" of the reference workbook: column 0 number, 1 description, 2
             // data type, 3 change condition.
             System.Data.DataTable parameterSheet = ReadSheet1ofExcel(path);//调用数据读取函数读取EXCEL
+            // Null when the list cannot be read; ReadSheet1ofExcel has shown why.
+            if (parameterSheet == null)
+            {
+                BaudRate(9600);
+                sp1.Close();
+                return;
+            }
             #endregion
 
 
@@ -253,8 +270,9 @@ namespace V20_Parameter_Upload_en
                         string resp = ussReceive();
                         cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1].resp = resp;
                         string ret_str = "";
-                        // Return codes: 0 value decoded, -1 reply too short, 1 to 3 error replies
-                        // by their code, 4 reply addresses a different parameter, index or step.
+                        // Return codes: 0 value decoded, -1 reply too short or another error code, 1
+                        // to 3 error replies by their code, 4 reply addresses a different
+                        // parameter, index or step.
                         int ret = cmd_obj.resolve_resp(cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1], ref ret_str);
 
                         cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1].ret = ret;
@@ -320,7 +338,7 @@ namespace V20_Parameter_Upload_en
                             cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1].para_numberWithStep = cmd_obj.para_number + "[" + step.ToString() + "]";
                             step = 255;
                         }
-                        else
+                        else if (ret == 0)
                         {
                             cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1].resp_append = ret_str;
                             cmd_obj.cmd_parts[cmd_obj.cmd_parts.Count - 1].param_value = ret_str;
@@ -349,10 +367,16 @@ namespace V20_Parameter_Upload_en
 
 
 
-                // Writes one row per step except the last, reading only the odd parts that carry
+                // Writes one row per step except the last, unless that one failed (code -1, or 4
+                // after the retry) and holds the error, reading only the odd parts that carry
                 // replies. Example: steps 0, 1 and 2 with step 2 ending the array give 6 parts and
                 // 2 rows, taken from parts 1 and 3.
-                for (int j = 0; j < ((int)para[i_1].cmd_parts.Count) / 2 - 1; j++)
+                int rows = ((int)para[i_1].cmd_parts.Count) / 2 - 1;
+                if (para[i_1].cmd_parts[para[i_1].cmd_parts.Count - 1].ret == -1 || para[i_1].cmd_parts[para[i_1].cmd_parts.Count - 1].ret == 4)
+                {
+                    rows++;
+                }
+                for (int j = 0; j < rows; j++)
                 {
                     sheet1.Cells[index + j + 2, 1] = para[i_1].cmd_parts[2 * j + 1].para_numberWithStep;
                     sheet1.Cells[index + j + 2, 2] = para[i_1].desc;
@@ -364,7 +388,7 @@ namespace V20_Parameter_Upload_en
 
                 // Advances by the number of rows just written so that the next parameter starts
                 // right below them.
-                index += Convert.ToUInt32((((int)para[i_1].cmd_parts.Count) / 2) - 1);
+                index += Convert.ToUInt32(rows);
 
             }
 
@@ -554,6 +578,7 @@ namespace V20_Parameter_Upload_en
         public System.Data.DataTable ReadSheet1ofExcel(string filePath)
         {
             DataSet ds = null;
+            OleDbConnection conn = null;
 
             //读取Excel
             try
@@ -564,7 +589,7 @@ namespace V20_Parameter_Upload_en
                 // column headers and not as data.
                 strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";" + "Extended Properties=Excel 12.0";
                 //此连接可以操作.xls与.xlsx文件
-                OleDbConnection conn = new OleDbConnection(strConn);
+                conn = new OleDbConnection(strConn);
                 conn.Open();//打开EXCEL连接
                 string strExcel = "";//定义EXCEL执行字符串
                 OleDbDataAdapter myCommand = null;//定义
@@ -578,8 +603,6 @@ namespace V20_Parameter_Upload_en
 
                 myCommand.Fill(ds, "sheet1");
 
-                conn.Close();//关闭EXCEL
-
 
 
             }
@@ -587,8 +610,15 @@ namespace V20_Parameter_Upload_en
             {
                 MessageBox.Show("Failed to get Excel data！failed reason：" + ex.Message, "message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            // When reading fails, ds is still null here, so this line throws after the message.
-            return ds.Tables["sheet1"];
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();//关闭EXCEL
+                }
+            }
+            // When reading fails, null is returned after the message.
+            return ds == null ? null : ds.Tables["sheet1"];
         }
         #endregion
 
@@ -719,8 +749,8 @@ namespace V20_Parameter_Upload_en
         #region 串口读函数
         /// <summary>
         /// Returns all bytes that arrive within 50 ms as an uppercase hex string, or null if the
-        /// read throws. A reply that is still arriving is cut short, which resolve_resp sees as a
-        /// short frame.
+        /// read throws or fewer than two bytes arrive. A reply that is still arriving is cut
+        /// short, which resolve_resp sees as a short frame.
         /// </summary>
         public string ussReceive()       //返回处理显示用字符串,没有将处理后的数据写到Excel中
         {
@@ -730,7 +760,7 @@ namespace V20_Parameter_Upload_en
             // Buffer size is taken from the bytes waiting at this moment; bytes that arrive later
             // stay for the next call.
             if (Type.GetType("Mono.Runtime") == null) // Mono does not implement this setter; nothing here handles DataReceived
-            sp1.ReceivedBytesThreshold = sp1.BytesToRead;
+            sp1.ReceivedBytesThreshold = Math.Max(1, sp1.BytesToRead);
             sp1.ReadTimeout = 3000;
             string Data = "";
             string strData = "";
@@ -742,7 +772,11 @@ namespace V20_Parameter_Upload_en
             }
             catch { return null; }
 
-            // Indexing bytes 0 and 1 requires at least two bytes to have arrived.
+            // Indexing bytes 0 and 1 requires at least two bytes to have arrived; fewer is no reply.
+            if (buf.Length < 2)
+            {
+                return null;
+            }
             Length = Convert.ToInt32(buf[1].ToString("X2"), 16);
             strData += buf[0].ToString("X2");
             strData += buf[1].ToString("X2");
@@ -1140,8 +1174,8 @@ namespace V20_Parameter_Upload_en
         /// </summary>
         public int resolve_resp(CmdPartition part, ref string ret)
         {
-            // A null reply throws here, before any length check.
-            if (part.resp.Length < 14 + part.append.Length)
+            // No reply (null) or a short one is -1.
+            if (part.resp == null || part.resp.Length < 14 + part.append.Length)
             {
                 return -1;
             }
@@ -1178,11 +1212,21 @@ namespace V20_Parameter_Upload_en
                     {
                         result = 3;
                     }
+                    else
+                    {
+                        // Any other error code is a failed read.
+                        result = -1;
+                    }
                 }
                 else
                 {
                     result = 4;
                 }
+            }
+            else if (param_id_str + index + step_str != part.param_id_str + part.index + part.step_str)
+            {
+                // A value reply must echo the request as well; else it answers another one.
+                result = 4;
             }
             else
             {
