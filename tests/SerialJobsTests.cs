@@ -2,7 +2,9 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -132,22 +134,89 @@ public class SerialJobsTests
         Assert.Equal(rows, Backup(drive, "V20 parameter backup.xlsx"));
     }
 
-    [Fact]
-    public void UploadWithoutDriveSaysCommunicationFailedAndWritesNothing()
+    /// <summary>The G120XA or the English V20 upload, as the upload buttons make it.</summary>
+    static object Job(string job) => job == "G120XA" ? (object)new G120XA_Upload_en() : new V20_Upload_en();
+
+    static void Upload(object job, string port, int seconds = 60) => Run(() => { if (job is G120XA_Upload_en g) g.Upload_cn(port); else ((V20_Upload_en)job).Upload_en(port); }, seconds);
+
+    static bool PortOpen(object job) => ((SerialPort)job.GetType().GetField("sp1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(job)).IsOpen;
+
+    [Theory]
+    [InlineData("G120XA")]
+    [InlineData("V20")]
+    public void UploadWithoutDriveSaysCommunicationFailedAndWritesNothing(string job)
     {
-        string drive = Deploy("G120XA parameter backup.xlsx");
+        string drive = Deploy(job + " parameter backup.xlsx");
         string port = "/dev/ttyUSB19", far = Path.Combine(Path.GetTempPath(), "nodrive.pty");
-        byte[] before = File.ReadAllBytes(Path.Combine(drive, "G120XA parameter backup.xlsx"));
+        byte[] before = File.ReadAllBytes(Path.Combine(drive, job + " parameter backup.xlsx"));
+        object upload = Job(job);
         File.Delete(port); // a link left by an earlier run
         using (var user = new User())
         using (var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + far) { UseShellExecute = false }))
         {
             Support.Pump(() => File.Exists(port), 10);
-            try { Run(() => new G120XA_Upload_en().Upload_cn(port)); }
+            try { Upload(upload, port); }
             finally { socat.Kill(); }
             Assert.StartsWith("Communication Failed", user.Seen.Last());
         }
-        Assert.Equal(before, File.ReadAllBytes(Path.Combine(drive, "G120XA parameter backup.xlsx")));
+        Assert.Equal(before, File.ReadAllBytes(Path.Combine(drive, job + " parameter backup.xlsx")));
+        Assert.False(PortOpen(upload));
+    }
+
+    [Fact]
+    public void V20UploadOnAPortThatDoesNotOpenSaysSoAndStops()
+    {
+        Deploy("V20 parameter backup.xlsx");
+        using (var user = new User())
+        {
+            Upload(Job("V20"), "/dev/ttyUSB_none");
+            Assert.Equal("error44：Open serial port failed！", user.Seen.Last());
+        }
+    }
+
+    [Theory]
+    [InlineData("G120XA", "G120XA parameter list-202008_V1.03En.xlsx")]
+    [InlineData("V20", "V20 parameter list-202005_V3.97En.xlsx")]
+    public void UploadWithoutItsListSetsTheDriveBackTo9600AndClosesThePort(string job, string list)
+    {
+        Deploy(job + " parameter backup.xlsx");
+        File.Delete(Path.Combine(Directory.GetParent(Environment.CurrentDirectory).FullName, list));
+        object upload = Job(job);
+        using (var user = new User())
+        using (var sim = new Drive(job == "V20" ? Drive.V20 : ""))
+        {
+            Upload(upload, sim.Port);
+            Assert.StartsWith("Failed to get Excel data", user.Seen.Last());
+            Assert.Equal("6", sim.Get("p2010"));
+        }
+        Assert.False(PortOpen(upload));
+    }
+
+    [Fact]
+    public void V20DriveThatStopsAnsweringLeavesAnErrorRowForEachParameter()
+    {
+        string drive = Deploy("V20 parameter backup.xlsx");
+        Drive sim = null;
+        using (var user = new User(t => { if (t.StartsWith("Communication Successful")) sim.Silence(); return DialogResult.OK; }))
+        using (sim = new Drive(Drive.V20))
+            Upload(Job("V20"), sim.Port, 120); // under Mono each unanswered read waits for the 3 s ReadTimeout
+        Assert.Equal(string.Join(" ", "p300 p304 p840 r899 p1082 p2020 r2114 r2124".Split(' ').Select(n => n + "[0]=error002：parameters upload failed")),
+            Backup(drive, "V20 parameter backup.xlsx"));
+    }
+
+    [Theory]
+    [InlineData("G120XA")]
+    [InlineData("V20")]
+    public void ParameterThatTheDriveRefusesGetsAnErrorRowAndTheUploadGoesOn(string job)
+    {
+        string drive = Deploy(job + " parameter backup.xlsx");
+        using (var user = new User())
+        using (var sim = new Drive((job == "V20" ? Drive.V20 : "") + "\np1082 OFF 0 0"))
+        {
+            Upload(Job(job), sim.Port);
+            Assert.Equal("upload complete", user.Seen.Last());
+        }
+        Assert.Contains("r899=0031Hex p1082[0]=error002：parameters upload failed p2020=6", Backup(drive, job + " parameter backup.xlsx"));
     }
 
     [Fact]
