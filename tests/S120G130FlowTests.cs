@@ -65,6 +65,18 @@ public class S120G130FlowTests
     }
 
     [Fact]
+    public void S120RotatingMeasurementEndsWhenTheDriveStopsAnswering()
+    {
+        string folder = Support.WorkFolder();
+        using (var drive = new Drive(serial: false))
+        using (var user = new User(t => { if (t.StartsWith("危险")) drive.Dispose(); return DialogResult.OK; }))
+        {
+            Run("s120ToolStripMenuItem_Click", Path.Combine(folder, "01_S120_OneButton_Config_Commissioning"), user);
+            Assert.True(user.Saw("动态辨识的原因：无法读取参数p1960"), string.Join("|", user.Seen));
+        }
+    }
+
+    [Fact]
     public void G130NewProjectIsBuiltIdentifiedCopiedAndExported()
     {
         string folder = Support.WorkFolder();

@@ -2269,12 +2269,13 @@ namespace InverterEdge
 
                 ReadInverterParameterInt(deviceIP, driveobjectno + 1, "1960", 0, ref p1960Value);
 
-                // A failed S7 read leaves p1960Value null, which is not "0", so the loop keeps
-                // waiting; there is no timeout.
+                // A failed S7 read leaves p1960Value null, which is not "0"; the end of the
+                // measurement can't be seen then, so the stage ends through the catch below.
                 while (p1960Value != "0")
                 {
                     Thread.Sleep(1000);
-                    ReadInverterParameterInt(deviceIP, driveobjectno + 1, "1960", 0, ref p1960Value);
+                    if (!ReadInverterParameterInt(deviceIP, driveobjectno + 1, "1960", 0, ref p1960Value))
+                        throw new Exception("无法读取参数p1960");
                 }
 
                 Thread.Sleep(2000);
@@ -2353,7 +2354,8 @@ namespace InverterEdge
                 while (p1960Value != "0")
                 {
                     Thread.Sleep(1000);
-                    ReadInverterParameterInt(deviceIP, driveobjectno + 1, "1960", 0, ref p1960Value);
+                    if (!ReadInverterParameterInt(deviceIP, driveobjectno + 1, "1960", 0, ref p1960Value))
+                        throw new Exception("无法读取参数p1960");
                 }
                 Thread.Sleep(2000);
 
