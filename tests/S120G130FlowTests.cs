@@ -14,11 +14,12 @@ public class S120G130FlowTests
 {
     static readonly BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-    static XElement Run(string handler, string project, User user)
+    static XElement Run(string handler, string project, User user, Action loaded = null)
     {
         using (var window = new OneButtonCommissioning.InverterEdge())
         {
             window.Show();
+            loaded?.Invoke();
             Support.Click(window, handler);
         }
         Assert.True(user.Saw("自动组态与调试结束"), string.Join("|", user.Seen));
@@ -41,7 +42,9 @@ public class S120G130FlowTests
         using (var drive = new Drive(serial: false))
         using (var user = new User(t => { if (t.StartsWith("请确认是否对整流模块")) fault(); return DialogResult.OK; }))
         {
-            var project = Run("s120ToolStripMenuItem_Click", Path.Combine(folder, "01_S120_OneButton_Config_Commissioning"), user);
+            // The device list is missing: the run puts the template back, as it does for the first run.
+            var project = Run("s120ToolStripMenuItem_Click", Path.Combine(folder, "01_S120_OneButton_Config_Commissioning"), user,
+                () => File.Delete(Path.Combine(folder, "S120_Device_List.xlsx")));
             Assert.False(user.Saw("故障无法复位"));
             Assert.Equal("13", drive.Get("r3925", 3));   // standstill (p1910) and rotating (p1960) identification
             var devices = project.Elements("Device").ToList();

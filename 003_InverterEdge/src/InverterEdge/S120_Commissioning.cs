@@ -1346,11 +1346,13 @@ namespace InverterEdge
         /// Reads a whole sheet through the ACE OLE DB provider, which must be installed; pass the
         /// sheet name without "$". The extended properties do not set HDR, so the first spreadsheet
         /// row becomes column headers and Rows[0] is the second spreadsheet row. Every row index in
-        /// this class is counted that way. On an error a message box is shown.
+        /// this class is counted that way. On an error a message box is shown and an empty table
+        /// is returned, which the callers take as an empty list.
         /// </summary>
         public static DataTable ReadAnySheetofExcel(string filePath, string sheetName)
         {
             DataSet dataset = null;
+            OleDbConnection conn = null;
 
             try
             {
@@ -1361,7 +1363,7 @@ namespace InverterEdge
                           @"Data Source=" + filePath + ";" + //filePath是路径，带文件名和后缀excel文件的全路径
                           "Extended Properties=Excel 12.0";
 
-                OleDbConnection conn = new OleDbConnection(strConn);
+                conn = new OleDbConnection(strConn);
                 conn.Open();
 
                 string strExcel = "select * from [" + sheetName + "$]";    //sheetName是你要读取的sheet的名称
@@ -1377,8 +1379,12 @@ namespace InverterEdge
             {
                 MessageBox.Show("数据绑定 Excel 失败！失败原因：" + ex.Message, "提示信息", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
 
-            return dataset.Tables[sheetName];
+            return dataset != null && dataset.Tables.Contains(sheetName) ? dataset.Tables[sheetName] : new DataTable(sheetName);
 
         }
 
