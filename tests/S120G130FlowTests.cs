@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 using Siemens.Engineering;
 using Xunit;
 
@@ -24,6 +26,15 @@ public class S120G130FlowTests
         }
         Assert.True(user.Saw("自动组态与调试结束"), string.Join("|", user.Seen));
         return XElement.Load(Path.Combine(project, Path.GetFileName(project) + ".ap17"));
+    }
+
+    /// <summary>Changes the first sheet of a deployed device list.</summary>
+    static void Edit(string list, Action<ISheet> change)
+    {
+        IWorkbook book;
+        using (var f = File.OpenRead(list)) book = new XSSFWorkbook(f);
+        change(book.GetSheetAt(0));
+        using (var f = File.Create(list)) book.Write(f);
     }
 
     static string Value(XElement driveObject, string name) =>
@@ -86,7 +97,9 @@ public class S120G130FlowTests
         using (var drive = new Drive(serial: false))
         using (var user = new User())
         {
-            var project = Run("g130ToolStripMenuItem_Click", Path.Combine(folder, "01_G130_OneButton_Config_Commissioning"), user);
+            // Sheet row 14 of the list has no cells at all: it is read as a blank row.
+            var project = Run("g130ToolStripMenuItem_Click", Path.Combine(folder, "01_G130_OneButton_Config_Commissioning"), user,
+                () => Edit(Path.Combine(folder, "G130_Device_List.xlsx"), sheet => sheet.RemoveRow(sheet.GetRow(13))));
             Assert.Equal("8", drive.Get("r3925", 2));   // rotating measurement (p1960)
             var devices = project.Elements("Device").ToList();
             Assert.Equal(new[] { "G130_Drive_1", "G130_Drive_1_1" }, devices.Select(d => (string)d.Attribute("Name")));

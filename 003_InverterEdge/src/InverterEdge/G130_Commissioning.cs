@@ -997,21 +997,22 @@ namespace InverterEdge
 
         /// <summary>
         /// The first row of the sheet becomes the column names, and every later row becomes a
-        /// DataTable row of strings. Missing cells become "". The column count is fixed by the
-        /// header row. A missing file or an extension other than .xls or .xlsx returns null, and
-        /// any exception returns the table as far as it was filled.
+        /// DataTable row of strings. Missing cells become "", and an empty row a row of blanks. The
+        /// column count is fixed by the header row. A missing file or an extension other than .xls
+        /// or .xlsx returns null, and any exception returns the table as far as it was filled.
         /// </summary>
         public static DataTable ReadAnySheetofExcelFile(string filePath, int sheetIndex)
         {
             NPOI.SS.UserModel.IWorkbook workbook = null;
             NPOI.SS.UserModel.ISheet sheet;
             DataTable dt = null;
+            FileStream fileStream = null;
             try
             {
                 FileInfo fileInfo = new FileInfo(filePath);
                 if (fileInfo.Exists)
                 {
-                    FileStream fileStream = fileInfo.OpenRead();
+                    fileStream = fileInfo.OpenRead();
                     //XSSFWorkbook:是操作Excel2007后的版本，扩展名是.xlsx；
                     //HSSFWorkbook:是操作Excel2007的版本，扩展名是.xls。
                     switch (fileInfo.Extension)
@@ -1048,6 +1049,11 @@ namespace InverterEdge
                         NPOI.SS.UserModel.IRow itemRow = sheet.GetRow(i);
 
                         DataRow dr = dt.NewRow();
+                        if (itemRow == null)
+                        {
+                            dt.Rows.Add(dr);
+                            continue;
+                        }
                         for (int j = itemRow.FirstCellNum; j < cellCount; j++)
                         {
                             NPOI.SS.UserModel.ICell cell = itemRow.GetCell(j);
@@ -1071,6 +1077,10 @@ namespace InverterEdge
             }
             finally
             {
+                if (fileStream != null)
+                {
+                    fileStream.Close();
+                }
                 if (dt != null)
                 {
                     dt.Dispose();
