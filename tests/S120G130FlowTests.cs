@@ -122,6 +122,22 @@ public class S120G130FlowTests
     }
 
     [Fact]
+    public void G130TM31ParametersReachTheTM31WhenThereIsNoPowerUnit()
+    {
+        string folder = Support.WorkFolder();
+        using (var user = new User())
+        {
+            // The power unit's order number is left blank: the device has the control unit and the TM31.
+            var project = Run("g130ToolStripMenuItem_Click", Path.Combine(folder, "01_G130_OneButton_Config_Commissioning"), user,
+                () => Edit(Path.Combine(folder, "G130_Device_List.xlsx"), sheet => sheet.GetRow(2).GetCell(3).SetCellValue("")));
+            Assert.False(user.Saw("无法创建TM31端子模块"), string.Join("|", user.Seen));
+            var device = project.Elements("Device").First();
+            Assert.Single(device.Elements("Link"));   // DRIVE-CLiQ: control unit to TM31
+            Assert.Equal("4000", Value(device.Elements("DriveObject").ElementAt(1), "p4099"));
+        }
+    }
+
+    [Fact]
     public void ProjectOfAnotherFamilyIsRefused()
     {
         string folder = Support.WorkFolder();

@@ -360,9 +360,9 @@ namespace InverterEdge
                         g130_0.MyDrive.PlugNew("OrderNumber:" + g130_0.DriveOjectMLFB, "TM31_0" + Convert.ToString(m + 1), 0xFFFF);
                         g130_0.MyDrive.Items[g130_0.driveobjectNo].Name = g130_0.DriveObjectName;
                         DeviceItem CUTDriveItem01 = g130_0.MyDrive.DeviceItems[1];
-                        // TM31 number m is assumed to sit at DeviceItems[3 + m], after the control
-                        // unit and the motor module entries.
-                        DeviceItem MMTDriveItem02 = g130_0.MyDrive.DeviceItems[3 + m].DeviceItems[0].DeviceItems[0];
+                        // TM31 number m is assumed to sit at DeviceItems[2 + motormoduleNo + m],
+                        // after the control unit and the motor module entries.
+                        DeviceItem MMTDriveItem02 = g130_0.MyDrive.DeviceItems[2 + g130_0.motormoduleNo + m].DeviceItems[0].DeviceItems[0];
                         DeviceItem CUTDriveItem01TechDI = CUTDriveItem01.DeviceItems[2];        //6SL3344 TM31端子模块以太网侧
                         DeviceItem MMTDriveItem02TechDI = CUTDriveItem01TechDI.DeviceItems[1 + m];      //TM31连接的电机模块以太网侧
 
@@ -380,8 +380,8 @@ namespace InverterEdge
 
                 for (int n = 1; n <= g130_0.motormoduleNo; n++)
                 {
-                    // Motor module parameters always go to Items[1]. The TM31 loop below counts up
-                    // from this value, so its first module writes to Items[2].
+                    // Motor module parameters always go to Items[1]; the TM31 drive objects follow
+                    // the motor modules.
                     g130_0.driveobjectNo = 1;
                     g130_0.parameterName[0] = "p10";
                     g130_0.parameterValue[0] = "0";
@@ -411,10 +411,11 @@ namespace InverterEdge
 
                 //写入TM31模块参数
 
+                // The count starts after the motor modules, so TM31 number n maps to
+                // Items[motormoduleNo + n], as the TM31 modules were plugged.
+                g130_0.driveobjectNo = g130_0.motormoduleNo;
                 for (int n = 1; n <= g130_0.tm31No; n++)
                 {
-                    // This relies on driveobjectNo being 1 when the loop starts, as set by the
-                    // motor module loop above. TM31 number n therefore maps to Items[n + 1].
                     g130_0.driveobjectNo = g130_0.driveobjectNo + 1;
 
                     for (int m = 0; m < 200; m++)
