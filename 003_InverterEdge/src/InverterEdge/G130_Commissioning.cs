@@ -83,6 +83,8 @@ namespace InverterEdge
 
                 CreateTiaPortalProject();
                 MyNewProject(rootPath);           // 创建新项目
+                if (MyProject == null)
+                    return;
                 bl_Infeedexist = true;
             }
 
@@ -705,8 +707,8 @@ namespace InverterEdge
         }
 
         /// <summary>
-        /// Creates the project under dirInfo with a fixed name. On failure only a message is shown,
-        /// and MyProject keeps its previous value.
+        /// Creates the project under dirInfo with a fixed name. On failure a message is shown,
+        /// MyProject is null, and the caller ends the run.
         /// </summary>
         public static void MyNewProject(string dirInfo)
         {
@@ -718,6 +720,7 @@ namespace InverterEdge
             }
             catch (System.Exception eITEx)
             {
+                MyProject = null;
                 MessageBox.Show("项目无法创建的原因：" + eITEx.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
             }

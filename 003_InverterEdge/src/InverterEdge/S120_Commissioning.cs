@@ -233,6 +233,10 @@ namespace InverterEdge
 
                 CreateTiaPortalProject();
                 MyNewProject(rootPath);
+                if (MyProject == null)
+                {
+                    return;
+                }
 
                 createnewproject = true;
 
@@ -1065,7 +1069,7 @@ namespace InverterEdge
         }
 
         /// <summary>
-        /// On failure MyProject keeps its previous value.
+        /// On failure MyProject is null after a message, and the caller ends the run.
         /// </summary>
         public static void MyNewProject(string dirInfo)                  //新建项目
         {
@@ -1076,6 +1080,7 @@ namespace InverterEdge
             }
             catch (Exception ex)
             {
+                MyProject = null;
                 MessageBox.Show("项目无法创建的原因：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
             }
              
