@@ -311,7 +311,11 @@ namespace InverterEdge
                         {
                             DeviceItem mtModuleItem = g130_0.MyDrive.DeviceItems[2];
                             mtModuleItem.PlugNew("OrderNumber:" + g130_0.motorMLFB, "Motor_01", 0xFFFF); //非西门子标准电机
-                            S120ProjectMotorConfigurationTestWithName_ServoInductionMotor(mtModuleItem, g130_0);
+                            if (!S120ProjectMotorConfigurationTestWithName_ServoInductionMotor(mtModuleItem, g130_0))
+                            {
+                                MessageBox.Show("自定义电机配置错误，请修改配置参数并重新开始一键调试。", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                                return;
+                            }
 
                         }
                         catch (System.Exception eIEx)
