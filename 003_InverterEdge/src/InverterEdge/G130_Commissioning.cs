@@ -974,7 +974,8 @@ namespace InverterEdge
 
         /// <summary>
         /// Excel interop indices are one-based, unlike the NPOI reader. sheetIndex 1 is the first
-        /// sheet, and Cells[4, 8] is row 4, column H.
+        /// sheet, and Cells[4, 8] is row 4, column H. Excel quits also when a step throws, with
+        /// alerts off, so a workbook still open is closed unsaved.
         /// </summary>
         public static void WriteAnySheetofExcel(string filePath, int sheetIndex, string CUMLFB, string PMMLFB, string CUNumber)
         {
@@ -982,24 +983,29 @@ namespace InverterEdge
             //创建应用程序变量
             Microsoft.Office.Interop.Excel.Application excelapp = new Microsoft.Office.Interop.Excel.Application();
 
-            //打开一个工作簿，将其追加到当前工作簿。
-            Microsoft.Office.Interop.Excel.Workbook workBook = excelapp.Workbooks.Open(filePath);
-            Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Sheets[sheetIndex];
-            sheet.Cells[4, 8] = CUMLFB;
-            sheet.Cells[4, 10] = PMMLFB;
-            sheet.Cells[4, 5] = CUNumber;
+            try
+            {
+                //打开一个工作簿，将其追加到当前工作簿。
+                Microsoft.Office.Interop.Excel.Workbook workBook = excelapp.Workbooks.Open(filePath);
+                Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Sheets[sheetIndex];
+                sheet.Cells[4, 8] = CUMLFB;
+                sheet.Cells[4, 10] = PMMLFB;
+                sheet.Cells[4, 5] = CUNumber;
 
-            //获取或设置一个值，该值指示此工作簿在关闭后是否应进行保存
-            workBook.Save();
-            sheet = null;
-            //关闭此工作簿，可选择是否将其保存。
-            workBook.Close();
-            workBook = null;
-
-            //退出应用程序
-            excelapp.DisplayAlerts = false;
-            excelapp.Quit();
-            excelapp = null;
+                //获取或设置一个值，该值指示此工作簿在关闭后是否应进行保存
+                workBook.Save();
+                sheet = null;
+                //关闭此工作簿，可选择是否将其保存。
+                workBook.Close();
+                workBook = null;
+            }
+            finally
+            {
+                //退出应用程序
+                excelapp.DisplayAlerts = false;
+                excelapp.Quit();
+                excelapp = null;
+            }
 
         }
 

@@ -1311,40 +1311,46 @@ namespace InverterEdge
         /// <summary>
         /// Starts a separate Excel instance through COM. It writes CUMLFB, PMMLFB and CUNumber into
         /// row 3 at columns 7, 9 and 4 (1-based), then saves. The file must already exist. Alerts
-        /// are turned off before Quit so Excel does not prompt.
+        /// are turned off before Quit so Excel does not prompt; Excel quits also when a step
+        /// throws, and a workbook still open is then closed unsaved.
         /// </summary>
         public static void WriteAnySheetofExcel(string filePath, int sheetIndex, string CUMLFB, string PMMLFB, string CUNumber)
         {
             Excel.Application excelApp = (Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
-            // 打开Excel工作簿
-            Excel.Workbook workbook = excelApp.Workbooks.Open(filePath);
-            // 选择工作表（sheet）
-            Excel.Worksheet worksheet = (Excel.Worksheet)workbook.Sheets[sheetIndex];
-            // 获取cell区域
-            //指定第几行4，第几列X ,单元格行列数等均从1开始。  
-            worksheet.Cells[3, 7] = CUMLFB;
-            worksheet.Cells[3, 9] = PMMLFB;
-            worksheet.Cells[3, 4] = CUNumber;
+            try
+            {
+                // 打开Excel工作簿
+                Excel.Workbook workbook = excelApp.Workbooks.Open(filePath);
+                // 选择工作表（sheet）
+                Excel.Worksheet worksheet = (Excel.Worksheet)workbook.Sheets[sheetIndex];
+                // 获取cell区域
+                //指定第几行4，第几列X ,单元格行列数等均从1开始。  
+                worksheet.Cells[3, 7] = CUMLFB;
+                worksheet.Cells[3, 9] = PMMLFB;
+                worksheet.Cells[3, 4] = CUNumber;
 
-            workbook.Save();
-            // 释放cell区域
-            worksheet = null;
+                workbook.Save();
+                // 释放cell区域
+                worksheet = null;
 
-            // 关闭Excel工作簿
-            workbook.Close();
+                // 关闭Excel工作簿
+                workbook.Close();
 
-            // 释放sheet区域
-            workbook = null;
+                // 释放sheet区域
+                workbook = null;
+            }
+            finally
+            {
+                //退出Excel
 
-            //退出Excel
+                excelApp.DisplayAlerts = false;
 
-            excelApp.DisplayAlerts = false;
+                excelApp.Quit();
 
-            excelApp.Quit();
+                //释放excelApp区域
 
-            //释放excelApp区域
-
-            excelApp = null;
+                excelApp = null;
+            }
         }
 
         /// <summary>
