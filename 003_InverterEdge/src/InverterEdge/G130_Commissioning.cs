@@ -627,7 +627,7 @@ namespace InverterEdge
                                     Download_OK = DownloadDriveDevice(deviceDrive[i], strIPAddress[i + 1], g130_0.subNet);
                                     if (Download_OK == false)
                                     {
-                                        MessageBox.Show("IP地址为" + g130_0.IPAddress + "的变频器参数下载失败");
+                                        MessageBox.Show("IP地址为" + strIPAddress[i + 1] + "的变频器参数下载失败");
                                     }
                                 }
                                 else
@@ -1793,7 +1793,7 @@ namespace InverterEdge
             }
             catch (System.Exception eITEx)
             {
-                MessageBox.Show("程序在启动" + device.Items[1].Name + "时报错的原因：" + eITEx.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                MessageBox.Show("程序在启动" + device.Items[driveobject].Name + "时报错的原因：" + eITEx.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 oneValueparameter.Value = 0;
             }
             return objPara;

@@ -2120,7 +2120,7 @@ namespace InverterEdge
             }
             catch (Exception ex)
             {
-                MessageBox.Show("程序在启动" + device.Items[1].Name + "时报错的原因：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                MessageBox.Show("程序在启动" + device.Items[driveobject].Name + "时报错的原因：" + ex.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 STOP1EPlus.Value = 0;
             }
             return ParameterArray;
