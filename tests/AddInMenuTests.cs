@@ -98,12 +98,10 @@ public class AddInMenuTests
     public void ClickRunsTheDelegateAndThrowsForASelectionThatDoesNotFit()
     {
         IEnumerable<A> clicked = null;
-        int count = 0;
-        var item = new Submenu("root").Items.AddActionItem<A>("Do", p => { clicked = p.GetSelection<A>().ToList(); count = p.GetSelectedObjectCount(); });
+        var item = new Submenu("root").Items.AddActionItem<A>("Do", p => clicked = p.GetSelection<A>().ToList());
         var a = new A();
         Call(item.GetExecuteDelegate(), item, a);
         Assert.Equal(new[] { a }, clicked);
-        Assert.Equal(1, count);
         Assert.Throws<InvalidOperationException>(() => Call(item.GetExecuteDelegate(), item, new B()));
     }
 

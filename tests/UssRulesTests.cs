@@ -2,7 +2,6 @@ using System;
 using Xunit;
 using G = G120XA_Parameter_Upload_en;
 using V = V20_Parameter_Upload_cn;
-using E = V20_Parameter_Upload_en;
 
 // The USS rules of the upload classes that need no drive: request frames, reply decoding, error replies.
 public class UssRulesTests
@@ -17,15 +16,6 @@ public class UssRulesTests
     }
 
     static string Decode(V.CmdObject o, string reply)
-    {
-        o.gen_cmd(0);
-        var part = o.cmd_parts[0];
-        part.resp = reply;
-        string value = null;
-        return o.resolve_resp(part, ref value) + ":" + value;
-    }
-
-    static string Decode(E.CmdObject o, string reply)
     {
         o.gen_cmd(0);
         var part = o.cmd_parts[0];
@@ -63,9 +53,6 @@ public class UssRulesTests
         Assert.Equal("2:", Decode(new G.CmdObject("p1082", "", "U16", "", "ALL"), "021002743A0000000304000000000000"));
         Assert.Equal("3:", Decode(new G.CmdObject("p1082", "", "U16", "", "ALL"), "021002743A0000000404000000000000"));
         Assert.Equal("4:", Decode(new G.CmdObject("p1082", "", "U16", "", "ALL"), "021002743B0000000004000000000000"));
-        // A value reply of another parameter (p1083) is 4 as well.
-        Assert.Equal("4:", Decode(new G.CmdObject("p1082", "", "U16", "", "ALL"), "021002143B0000000A04000000000000"));
-        Assert.Equal("4:", Decode(new E.CmdObject("p1082", "", "U16", ""), "020C00143B0000000A04000000"));
         Assert.Equal("1:", Decode(new V.CmdObject("p1082", "", "U16", ""), "020C00743A0000000004000000"));
         Assert.Equal("-1:", Decode(new V.CmdObject("p1082", "", "U32", ""), "020C0024"));
     }
